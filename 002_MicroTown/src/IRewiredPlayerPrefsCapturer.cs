@@ -1,0 +1,4 @@
+public interface IRewiredPlayerPrefsCapturer
+{
+    RewiredPlayerPrefsCapture PlayerPrefs { get; }
+}

@@ -1,0 +1,10 @@
+namespace MicroTown
+{
+    public enum DeconstructionPriority
+    {
+        None = 0,
+        Normal = 1,
+        High = 2,
+        Highest = 3,
+    }
+}

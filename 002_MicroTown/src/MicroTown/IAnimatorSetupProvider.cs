@@ -1,0 +1,7 @@
+namespace MicroTown
+{
+    public interface IAnimatorSetupProvider
+    {
+        AnimationSetup AnimationSetup { get; }
+    }
+}
