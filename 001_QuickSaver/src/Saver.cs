@@ -108,6 +108,7 @@ namespace QuickSaver
 			LastSaveInfo = new SaveInfo();
 			LastLoadInfo = null;
 
+			_typeRecords.version = version;
 			saveWriter.StartWriting();
 			yield return null;
 
@@ -256,6 +257,7 @@ namespace QuickSaver
 			int thisVersion = saveReader.ReadIntValue();
 			if (ignoreHigherVersion == false && thisVersion > version)
 				yield break;
+			_typeRecords.version = thisVersion;
 
 			result = default;
 			yield return result;

@@ -28,6 +28,7 @@ namespace QuickSaver
 		List<(MethodInfo method, int priority)> _onLoadedCallbacks;
 
 		MemberRecords _memberRecords;
+		TypeRecords _typeRecords;
 
 
 
@@ -183,6 +184,7 @@ namespace QuickSaver
 
 		public void Build(TypeRecords typeRecords)
 		{
+			_typeRecords = typeRecords;
 			_memberRecords = new MemberRecords(type, typeRecords);
 		}
 
@@ -190,7 +192,7 @@ namespace QuickSaver
 		{
 			if(_onSavingCallbacks != null)
 				foreach (var callback in _onSavingCallbacks.AsEnumerable().Reverse())
-					callback.Invoke(instance, new object[0]);
+					callback.Invoke(instance, callback.GetParameters().Length == 0 ? new object[0] : new object[] { _typeRecords.version });
 
 			var enumerator = _memberRecords.Save(instance, saveReferences, saveEvents, saveWriter, saveInfo);
 			while (enumerator.MoveNext())
@@ -200,7 +202,7 @@ namespace QuickSaver
 
 			if (_onSavedCallbacks != null)
 				foreach (var callback in _onSavedCallbacks.AsEnumerable().Reverse())
-					callback.Invoke(instance, new object[0]);
+					callback.Invoke(instance, callback.GetParameters().Length == 0 ? new object[0] : new object[] { _typeRecords.version });
 		}
 
 		public void GenerateMemberIDs()
@@ -228,7 +230,7 @@ namespace QuickSaver
 		{
 			if(_onLoadingCallbacks != null)
 				foreach (var callback in _onLoadingCallbacks.AsEnumerable().Reverse())
-					callback.Invoke(instance, new object[0]);
+					callback.Invoke(instance, callback.GetParameters().Length == 0 ? new object[0] : new object[] { _typeRecords.version });
 
 			var enumerator = _memberRecords.Load(instance, loadReferences, saveReader, externalReferences, callbacks);
 			while (enumerator.MoveNext())

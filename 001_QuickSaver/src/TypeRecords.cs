@@ -13,6 +13,8 @@ namespace QuickSaver
 	class TypeRecords
 	{
 		public readonly string scope;
+		// Handed to OnSaving, OnSaved and OnLoading: the saver's version when saving, the file's when loading.
+		public int version;
 
 		readonly List<TypeRecord> _typeRecords;
 		Dictionary<int, TypeRecord> _typeRecordsCachedById;

@@ -38,10 +38,8 @@ namespace QuickFSM {
 
         public FSM<T> Start() {
             if (!this._Started) {
-                SendEntryCallback();
-                // The flag is set after the entry handler runs, so that handler still sees the
-                // machine as not started.
                 this._Started = true;
+                SendEntryCallback();
             }
             return this;
         }
