@@ -261,7 +261,7 @@ namespace MicroTown
 				case State.Constructing:
 					// The total material amount sets how many build triggers the progress expects.
 					this.BuildProgress = new ConstructionBuildProgress(
-						this.BuildingDefinition.constructionMaterials.Sum(cm => cm.amount),
+						this.BuildingDefinition.constructionMaterials.Sum(cm => cm.Item2),
 						DefinitionManager.Instance.globalValues.buildingConstructionDuration,
 						true,
 						DefinitionManager.Instance.globalValues.buildingConstructionPreparationDuration);
@@ -272,7 +272,7 @@ namespace MicroTown
 				case State.Deconstructing:
 					// Deconstruction has no preparation phase, unlike construction.
 					this.BuildProgress = new DeconstructionBuildProgress(
-						this.BuildingDefinition.deconstructionMaterials.Sum(cm => cm.amount),
+						this.BuildingDefinition.deconstructionMaterials.Sum(cm => cm.Item2),
 						DefinitionManager.Instance.globalValues.buildingDeconstructionDuration);
 					goto case State.Ready;
 

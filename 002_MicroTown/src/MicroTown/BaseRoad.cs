@@ -245,13 +245,13 @@ namespace MicroTown
 				case State.Constructing:
 					// A road with no construction cost uses a single material unit, so progress
 					// always has at least one trigger. It gets no preparation phase.
-					this.BuildProgress = new ConstructionBuildProgress(this.RoadDefinition.constructionCost != 0 ? this.RoadDefinition.constructionMaterials.Sum(cm => cm.amount) : 1, DefinitionManager.Instance.globalValues.roadConstructionDuration, false, 0.0f);
+					this.BuildProgress = new ConstructionBuildProgress(this.RoadDefinition.constructionCost != 0 ? this.RoadDefinition.constructionMaterials.Sum(cm => cm.Item2) : 1, DefinitionManager.Instance.globalValues.roadConstructionDuration, false, 0.0f);
 					goto case State.Ready;
 
 				case State.Deconstructing:
 					// Deconstruction also checks constructionCost, not a separate deconstruction
 					// cost, when falling back to one unit.
-					this.BuildProgress = new DeconstructionBuildProgress(this.RoadDefinition.constructionCost != 0 ? this.RoadDefinition.deconstructionMaterials.Sum(cm => cm.amount) : 1, DefinitionManager.Instance.globalValues.roadDeconstructionDuration);
+					this.BuildProgress = new DeconstructionBuildProgress(this.RoadDefinition.constructionCost != 0 ? this.RoadDefinition.deconstructionMaterials.Sum(cm => cm.Item2) : 1, DefinitionManager.Instance.globalValues.roadDeconstructionDuration);
 					goto case State.Ready;
 
 				case State.Ready:

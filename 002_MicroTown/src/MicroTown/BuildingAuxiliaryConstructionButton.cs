@@ -105,7 +105,7 @@ namespace MicroTown
             buttonSpriteSwapper.button.interactable = !buildingLocked && !itemLocked;
             if (Active)
             {
-                buttonSpriteSwapper.Switch(canToggle ? ButtonSpriteSwapper.Setup.ActiveSize1Ticker : ButtonSpriteSwapper.Setup.ActiveNoTicker);
+                buttonSpriteSwapper.Switch(canToggle ? ButtonSpriteSwapper.Setup.HighlightedAlt : ButtonSpriteSwapper.Setup.Highlighted);
             }
             else
             {
@@ -115,7 +115,7 @@ namespace MicroTown
                 }
                 else
                 {
-                    buttonSpriteSwapper.Switch(canToggle ? ButtonSpriteSwapper.Setup.InactiveSize1Ticker : ButtonSpriteSwapper.Setup.InactiveNoTicker);
+                    buttonSpriteSwapper.Switch(canToggle ? ButtonSpriteSwapper.Setup.NormalAlt : ButtonSpriteSwapper.Setup.Normal);
                 }
             }
 

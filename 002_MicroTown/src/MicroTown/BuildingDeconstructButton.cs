@@ -81,7 +81,7 @@ namespace MicroTown
                         description += "Click to begin deconstructing this building. A free villager will arrive to deconstruct this building.";
                         description += Environment.NewLine + Environment.NewLine;
                         // Buildings with no construction cost list no reclaimable materials.
-                        if (building.BuildingDefinition.constructionCost != ConstructionCost.NoConstruction)
+                        if (building.BuildingDefinition.constructionCost != ConstructionCosts.ConstructionCost.None)
                         {
                             description += "Reclaimable materials: ";
 

@@ -183,7 +183,7 @@ namespace MicroTown
 			//A building can be constructed/deconstructed/normal state
 			if (building.CurrentState == BaseBuilding.State.Ready || building.CurrentState == BaseBuilding.State.Constructing) {
 				//We only show the slots section if the building is either a producer or has wanted supplies
-				if (building.BuildingDefinition.numberOfSlots > 0 || building.BuildingDefinition.wantedSupplies != SupplyType.None) {
+				if (building.BuildingDefinition.numberOfSlots > 0 || building.BuildingDefinition.wantedSupplies != BuildingDefinition.SuppliedItem.None) {
 					workContainer.Show();
 					ShowSlotsSubsection(building);
 					ShowSuppliesSubsection(building);
@@ -216,7 +216,7 @@ namespace MicroTown
 		{
 			//We only show the supply section when it's actually possible to receive supplies
 			//So when the building has a wanted supply and the owner has the respective production building researched
-			if (building.BuildingDefinition.wantedSupplies != SupplyType.None && building.Owner.BuildingSupplyingResearched(building.BuildingDefinition.wantedSupplies)) {
+			if (building.BuildingDefinition.wantedSupplies != BuildingDefinition.SuppliedItem.None && building.Owner.BuildingSupplyingResearched(building.BuildingDefinition.wantedSupplies)) {
 				supplyContainer.Show();
 				supplyButton.Display(building);
 				return;

@@ -73,4 +73,18 @@ namespace MicroTown
         [NotNull]
         Unit Unit { get; }
     }
+
+    /// <summary>
+    /// Marks a command in which the unit stands idle (other idle units keep their distance).
+    /// </summary>
+    public interface IIdlingCommand
+    {
+    }
+
+    /// <summary>
+    /// Marks a command in which the unit waits for a task (it is reported ready to the TaskManager).
+    /// </summary>
+    public interface ITaskWaitingCommand
+    {
+    }
 }

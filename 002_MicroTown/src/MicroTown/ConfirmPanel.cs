@@ -111,7 +111,7 @@ namespace MicroTown
             [CanBeNull] public readonly Action noClicked;
 
             public ConfirmSetup([NotNull] string caption, [NotNull] string description, [CanBeNull] Action yesClicked,
-                [CanBeNull] Action noClicked)
+                [CanBeNull] Action noClicked = null)
             {
                 this.caption = caption;
                 this.description = description;

@@ -25,7 +25,7 @@ namespace MicroTown {
     public void Initialize(ConstructionHudPanel owner) {
       this._owner = owner;
 
-      _constructionButtons = new ElementPool<ConstructionButton>(constructionButtonTemplate);
+      _constructionButtons = new ElementPool<ConstructionButton>(constructionButtonTemplate, 0);
     }
 
     public void Show(int tabIndex) {

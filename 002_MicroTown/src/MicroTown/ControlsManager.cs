@@ -6,8 +6,6 @@ using QuickPanel;
 using QuickSaver;
 using Rewired;
 using Rewired.Data;
-using UI;
-using UI.Panels;
 using UnityEngine;
 
 namespace MicroTown
@@ -19,6 +17,22 @@ namespace MicroTown
     public class ControlsManager : SaveableGameSystem
     {
         public static ControlsManager Instance { get; private set; }
+
+        /// <summary>
+        /// The Rewired action ids the game reads, by what they do.
+        /// </summary>
+        public static class Action
+        {
+            public const int Primary = RewiredConsts.Actions.DoPrimaryAction;
+            public const int Secondary = RewiredConsts.Actions.DoSecondaryAction;
+            public const int PanRight = RewiredConsts.Actions.PanRight;
+            public const int PanLeft = RewiredConsts.Actions.PanLeft;
+            public const int PanUp = RewiredConsts.Actions.PanUp;
+            public const int PanDown = RewiredConsts.Actions.PanDown;
+            public const int ShortcutBuild = RewiredConsts.Actions.AlternateMode;
+            public const int OpenTechPanel = RewiredConsts.Actions.TechMenu;
+            public const int PauseMenu = RewiredConsts.Actions.UICancel;
+        }
 
         /// <summary>
         /// The camera the input system will use to convert input to world space.
@@ -142,7 +156,7 @@ namespace MicroTown
         }
 
         /// <summary>
-        /// Action 15 changes game speed. A first press from Frozen starts SpedUpInitial. A short
+        /// Action 15 changes game speed. A first press from Regular starts SpedUpInitial. A short
         /// press while it is still held moves to SpedUpHeld. Releasing keeps SpedUp after a tap, or
         /// goes back to Regular after a hold. Pressing again while SpedUp returns to Regular.
         /// </summary>
@@ -154,7 +168,7 @@ namespace MicroTown
 
             if(holdingSpeedDown)
             {
-                if(WorldManager.Instance.Speed == GameSpeed.Frozen)
+                if(WorldManager.Instance.Speed == GameSpeed.Regular)
                 {
                     WorldManager.Instance.SetGameSpeed(GameSpeed.SpedUpInitial);
                 }

@@ -49,9 +49,9 @@ namespace MicroTown
 
         public bool ProcessInput(InputAction input)
         {
-            // Both Cancel and Advance only close this panel and skip the panels that Continue
+            // Both Cancel and Submit only close this panel and skip the panels that Continue
             // opens.
-            if (input == InputAction.Cancel || input == InputAction.Advance)
+            if (input == InputAction.Cancel || input == InputAction.Sumbit)
             {
                 RequestClosing();
                 return true;

@@ -26,11 +26,11 @@ namespace MicroTown
             container.gameObject.SetActive(false);
 
             _effectPool = new Dictionary<EffectPrefab.Designation, List<EffectPrefab>>();
-            // One empty pool per designation except _Undefined, so looking up _Undefined throws
+            // One empty pool per designation except None, so looking up None throws
             // KeyNotFoundException.
             foreach (var value in (EffectPrefab.Designation[])Enum.GetValues(typeof(EffectPrefab.Designation)))
             {
-                if (value == EffectPrefab.Designation._Undefined) continue;
+                if (value == EffectPrefab.Designation.None) continue;
                 _effectPool.Add(value, new List<EffectPrefab>());
             }
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
+using QuickCoord;
 using QuickSaver;
 using UnityEngine;
 
@@ -77,7 +78,7 @@ namespace MicroTown
 			_operationTasks = new EmployerTaskSetup[BuildingDefinition.numberOfSlots];
 			for (var i = 0; i < _operationTasks.Length; i++) _operationTasks[i] = new NoTaskSetup();
 			_slots = new BuildingSlot[BuildingDefinition.numberOfSlots];
-			for (var i = 0; i < _slots.Length; i++) _slots[i] = new BuildingSlot(this, i);
+			for (var i = 0; i < _slots.Length; i++) _slots[i] = new BuildingSlot((Building)this, i);
 			_slotWorkers = new Unit[_slots.Length];
 			_slotEnabled = new bool[_slots.Length];
 			// A new building starts with only its first slot enabled. The others must be enabled
@@ -159,7 +160,7 @@ namespace MicroTown
 			// The old building is removed before the new one is added at the same coord. The state
 			// and settings copied below are then read from this instance, which is no longer
 			// registered.
-			Owner.Buildings.RemoveBuilding(this);
+			Owner.Buildings.RemoveBuilding((Building)this, true);
 			var redeployedBuilding = Owner.Buildings.AddBuilding(BuildingDefinition, Coord, state);
 
 			if (state == State.Constructing || state == State.Deconstructing)
@@ -499,7 +500,7 @@ namespace MicroTown
 
 				var occupyTask = new OccupyTask(_slots[i]);
 				_operationTasks[i] = new QueuedTaskSetup(occupyTask);
-				Owner.TaskManager.RequestTask(this, occupyTask);
+				Owner.TaskManager.RequestTask((Building)this, occupyTask);
 			}
 		}
 
@@ -514,9 +515,9 @@ namespace MicroTown
 			switch (_constructionTask)
 			{
 				case NoTaskSetup noTask:
-					var constructTask = new ConstructBuildingTask(this);
+					var constructTask = new ConstructBuildingTask((Building)this);
 					_constructionTask = new QueuedTaskSetup(constructTask);
-					Owner.TaskManager.RequestTask(this, constructTask, ConstructionPriorityToTaskPriority(ConstructionPriority));
+					Owner.TaskManager.RequestTask((Building)this, constructTask, ConstructionPriorityToTaskPriority(ConstructionPriority));
 					break;
 				case QueuedTaskSetup queuedTask:
 					break;
@@ -536,9 +537,9 @@ namespace MicroTown
 			switch (_deconstructionTask)
 			{
 				case NoTaskSetup noTask:
-					var deconstructTask = new DeconstructBuildingTask(this);
+					var deconstructTask = new DeconstructBuildingTask((Building)this);
 					_deconstructionTask = new QueuedTaskSetup(deconstructTask);
-					Owner.TaskManager.RequestTask(this, deconstructTask, DeconstructionPriorityToTaskPriority(DeconstructionPriority));
+					Owner.TaskManager.RequestTask((Building)this, deconstructTask, DeconstructionPriorityToTaskPriority(DeconstructionPriority));
 					break;
 				case QueuedTaskSetup queuedTask:
 					break;
@@ -632,7 +633,7 @@ namespace MicroTown
 							if (desiredTask == null) break;
 
 							_operationTasks[i] = new QueuedTaskSetup(desiredTask);
-							Owner.TaskManager.RequestTask(this, desiredTask);
+							Owner.TaskManager.RequestTask((Building)this, desiredTask);
 
 							BookItemStacksAsNeededForTask(desiredTask);
 						}
@@ -697,9 +698,9 @@ namespace MicroTown
 								case NoTaskSetup noTask:
 								{
 									var itemDefinition = BuildingDefinition.inputItems[i].item;
-									var task = new PlanToDeliverInputItemToBuildingTask(this, itemDefinition);
+									var task = new PlanToDeliverInputItemToBuildingTask((Building)this, itemDefinition);
 									_deliveryTasks[i][j] = new QueuedTaskSetup(task);
-									Owner.TaskManager.RequestTask(this, task);
+									Owner.TaskManager.RequestTask((Building)this, task);
 
 									BookItemStacksAsNeededForTask(task);
 									taskSet = true;
@@ -735,9 +736,9 @@ namespace MicroTown
 						{
 							case NoTaskSetup noTask:
 							{
-								var task = new PlanToDeliverStorageItemToBuildingTask(this, StorableItem);
+								var task = new PlanToDeliverStorageItemToBuildingTask((Building)this, StorableItem);
 								_deliveryTasks[0][i] = new QueuedTaskSetup(task);
-								Owner.TaskManager.RequestTask(this, task);
+								Owner.TaskManager.RequestTask((Building)this, task);
 
 								BookItemStacksAsNeededForTask(task);
 								storableTaskSet = true;
@@ -777,9 +778,9 @@ namespace MicroTown
 				case NoTaskSetup noTask:
 				{
 					var itemDefinition = GetSupplyItemDefinition();
-					var task = new PlanToDeliverSupplyItemToBuildingTask(this, itemDefinition);
+					var task = new PlanToDeliverSupplyItemToBuildingTask((Building)this, itemDefinition);
 					_supplyDeliveryTask = new QueuedTaskSetup(task);
-					Owner.TaskManager.RequestTask(this, task);
+					Owner.TaskManager.RequestTask((Building)this, task);
 				}
 					break;
 				case QueuedTaskSetup queuedTask:
@@ -820,9 +821,9 @@ namespace MicroTown
 							case NoTaskSetup noTask:
 							{
 								var itemDefinition = BuildingDefinition.constructionMaterials[i].Item1;
-								var task = new PlanToDeliverConstructionItemToBuildingTask(this, itemDefinition);
+								var task = new PlanToDeliverConstructionItemToBuildingTask((Building)this, itemDefinition);
 								_deliveryTasks[i][j] = new QueuedTaskSetup(task);
-								Owner.TaskManager.RequestTask(this, task, ConstructionPriorityToTaskPriority(ConstructionPriority));
+								Owner.TaskManager.RequestTask((Building)this, task, ConstructionPriorityToTaskPriority(ConstructionPriority));
 
 								BookItemStacksAsNeededForTask(task);
 								// The needed count drops when the request is made, not when the
@@ -1011,7 +1012,7 @@ namespace MicroTown
 		{
 			switch (entryOutput.condition)
 			{
-				case BuildingDefinition.OutputCondition.Always:
+				case BuildingDefinition.OutputCondition.None:
 					return true;
 				default:
 					throw new ArgumentOutOfRangeException();
@@ -2168,13 +2169,13 @@ namespace MicroTown
 
 		public void Deconstructed()
 		{
-			Owner.Buildings.RemoveBuilding(this, false);
+			Owner.Buildings.RemoveBuilding((Building)this, false);
 		}
 
 		public void CancelConstructing()
 		{
 			AbortAndCancelAllTasks();
-			Owner.TaskManager.BuildingBeingAltered(this);
+			Owner.TaskManager.BuildingBeingAltered((Building)this);
 			// Items are dropped before the state switch, because the switch empties the input
 			// lists without placing the items.
 			LeaveAllItemsOnGround(false);
@@ -2185,7 +2186,7 @@ namespace MicroTown
 			// phase.
 			if (constructionProgress.CanCancelImmediately())
 			{
-				Owner.Buildings.RemoveBuilding(this, false);
+				Owner.Buildings.RemoveBuilding((Building)this, false);
 				return;
 			}
 
@@ -2206,7 +2207,7 @@ namespace MicroTown
 		{
 			AbortAndCancelAllTasks();
 			DismissAllWorkers();
-			Owner.TaskManager.BuildingBeingAltered(this);
+			Owner.TaskManager.BuildingBeingAltered((Building)this);
 			SwitchStep(BuildingDefinition.Step.None);
 			LeaveAllItemsOnGround(false);
 			SwitchState(State.Deconstructing);
@@ -2215,7 +2216,7 @@ namespace MicroTown
 		public void CancelDeconstructing()
 		{
 			AbortAndCancelAllTasks();
-			Owner.TaskManager.BuildingBeingAltered(this);
+			Owner.TaskManager.BuildingBeingAltered((Building)this);
 
 			var deconstructionProgress = (DeconstructionBuildProgress)BuildProgress;
 
@@ -2308,7 +2309,7 @@ namespace MicroTown
 							// it is left for the unit that reserved it.
 							if (reserver == null || reserver.RelinquishItem())
 							{
-								item.StockedToBuildingAsInput(this, Coord.HexShiftVisual(GetConstructionItemPositionOffset(item.ItemDefinition)));
+								item.StockedToBuildingAsInput((Building)this, Coord.HexShiftVisual(GetConstructionItemPositionOffset(item.ItemDefinition)));
 								StockInputItem(item);
 								_neededMaterials[constructionInputStackIndex]--;
 							}
@@ -2333,7 +2334,7 @@ namespace MicroTown
 									var reserver = Owner.ItemReservationManager.GetReserver(item);
 									if (reserver == null || reserver.RelinquishItem())
 									{
-										item.StockedToBuildingAsInput(this, Coord.HexShiftVisual(GetInputItemPositionOffset(item.ItemDefinition)));
+										item.StockedToBuildingAsInput((Building)this, Coord.HexShiftVisual(GetInputItemPositionOffset(item.ItemDefinition)));
 										StockInputItem(item);
 									}
 								}
@@ -2346,7 +2347,7 @@ namespace MicroTown
 								var reserverForInput = Owner.ItemReservationManager.GetReserver(item);
 								if (reserverForInput == null || reserverForInput.RelinquishItem())
 								{
-									item.StockedToBuildingAsStorage(this, Coord);
+									item.StockedToBuildingAsStorage((Building)this, Coord);
 									StockStorageItem(item);
 								}
 								break;
@@ -2670,7 +2671,7 @@ namespace MicroTown
 			if (Step != BuildingDefinition.Step.None && GetCurrentStepEntry().canAbandonEarlyToChangeProducedItem)
 			{
 				PendingProductionItem = null;
-				Owner.TaskManager.BuildingBeingAltered(this, new BuildingProductionChangedTaskAbortReason(this));
+				Owner.TaskManager.BuildingBeingAltered((Building)this, new BuildingProductionChangedTaskAbortReason((Building)this));
 				SwitchStep(BuildingDefinition.Step.None);
 			}
 		}

@@ -107,7 +107,7 @@ namespace MicroTown
 		private Road Redeploy(State state, [CanBeNull] RoadDefinition roadDefinition = null)
 		{
 			// Remove old
-			this.Owner.Roads.RemoveRoad(this, true);
+			this.Owner.Roads.RemoveRoad((Road)this, true);
 
 			// Add new
 			Road road = this.Owner.Roads.AddRoad(roadDefinition ?? this.RoadDefinition, this.Coord, state);
@@ -206,13 +206,13 @@ namespace MicroTown
 							case NoTaskSetup _:
 							{
 								ItemDefinition itemDefinition = this.RoadDefinition.constructionMaterials[item].Item1;
-								Task task = new PlanToDeliverConstructionItemToRoadTask(this, itemDefinition);
+								Task task = new PlanToDeliverConstructionItemToRoadTask((Road)this, itemDefinition);
 								_materialDeliveryTasks[item][stack] = new QueuedTaskSetup(task);
 								
 								// Delivery tasks use the road's construction priority. Booking
 								// happens after the request, so the cap check above sees it on the
 								// next update.
-								Owner.TaskManager.RequestTask(this, task, EmployerBuilding.ConstructionPriorityToTaskPriority(this.ConstructionPriority));
+								Owner.TaskManager.RequestTask((Road)this, task, EmployerBuilding.ConstructionPriorityToTaskPriority(this.ConstructionPriority));
 								
 								BookItemStacksAsNeededForTask(task);
 								
@@ -519,7 +519,7 @@ namespace MicroTown
 			// only after removal, at the same coord.
 			RoadDefinition upgradeTarget = this.UpgradeTarget;
 			
-			this.Owner.Roads.RemoveRoad(this, false);
+			this.Owner.Roads.RemoveRoad((Road)this, false);
 			
 			if (upgradeTarget != null)
 				this.Owner.Roads.AddRoad(upgradeTarget, this.Coord, State.Constructing);
@@ -532,7 +532,7 @@ namespace MicroTown
 		public void CancelConstructing()
 		{
 			AbortAndCancelAllTasks();
-			this.Owner.TaskManager.RoadBeingAltered(this, null);
+			this.Owner.TaskManager.RoadBeingAltered((Road)this, null);
 			LeaveAllItemsOnGround();
 
 			// The cast assumes this is only called while constructing.
@@ -541,7 +541,7 @@ namespace MicroTown
 			// Immediate removal
 			if (constructionBuildProgress.CanCancelImmediately())
 			{
-				this.Owner.Roads.RemoveRoad(this, false);
+				this.Owner.Roads.RemoveRoad((Road)this, false);
 				return;
 			}
 
@@ -561,7 +561,7 @@ namespace MicroTown
 		public void StartDeconstructing(RoadDefinition upgradeTarget)
 		{
 			AbortAndCancelAllTasks();
-			this.Owner.TaskManager.RoadBeingAltered(this, null);
+			this.Owner.TaskManager.RoadBeingAltered((Road)this, null);
 			LeaveAllItemsOnGround();
 			
 			SwitchState(State.Deconstructing);
@@ -573,7 +573,7 @@ namespace MicroTown
 		public void CancelDeconstructing()
 		{
 			AbortAndCancelAllTasks();
-			this.Owner.TaskManager.RoadBeingAltered(this, null);
+			this.Owner.TaskManager.RoadBeingAltered((Road)this, null);
 
 			DeconstructionBuildProgress deconstructionBuildProgress = (DeconstructionBuildProgress) this.BuildProgress;
 
@@ -843,7 +843,7 @@ namespace MicroTown
 							continue;
 
 						// Stop delivery & use material
-						item.StockedToRoadAsMaterial(this, this.Coord.HexShiftVisual(GetConstructionItemPositionOffset(item.ItemDefinition)));
+						item.StockedToRoadAsMaterial((Road)this, this.Coord.HexShiftVisual(GetConstructionItemPositionOffset(item.ItemDefinition)));
 						StockMaterialItem(item);
 						// Ground pickups count against the need just like deliveries do, without
 						// any booking.
@@ -979,9 +979,9 @@ namespace MicroTown
 				// A construction task is requested only when none is queued or active.
 				case NoTaskSetup _:
 					// Create task
-					Task task = new ConstructRoadTask(this, DefinitionManager.Instance.globalValues.roadConstructionDuration);
+					Task task = new ConstructRoadTask((Road)this, DefinitionManager.Instance.globalValues.roadConstructionDuration);
 					_constructionTask = new QueuedTaskSetup(task);
-					this.Owner.TaskManager.RequestTask(this, task, TaskPriority.Normal);
+					this.Owner.TaskManager.RequestTask((Road)this, task, TaskPriority.Normal);
 					break;
 				case QueuedTaskSetup _:
 					break;
@@ -1004,9 +1004,9 @@ namespace MicroTown
 			{
 				case NoTaskSetup _:
 					// Create task
-					Task task = new DeconstructRoadTask(this, DefinitionManager.Instance.globalValues.roadDeconstructionDuration);
+					Task task = new DeconstructRoadTask((Road)this, DefinitionManager.Instance.globalValues.roadDeconstructionDuration);
 					_deconstructionTask = new QueuedTaskSetup(task);
-					this.Owner.TaskManager.RequestTask(this, task, TaskPriority.Normal);
+					this.Owner.TaskManager.RequestTask((Road)this, task, TaskPriority.Normal);
 					break;
 				case QueuedTaskSetup _:
 					break;

@@ -197,7 +197,7 @@ namespace MicroTown
             // after resuming.
             foreach (var result in WorldManager.Instance.SaveWorld(slotIndex, doBackup))
             {
-                yield return (false, result.progress);
+                yield return (false, result.handledUnits);
             }
 
             if (!alreadyPaused)
@@ -222,7 +222,7 @@ namespace MicroTown
             PoolManager.Instance.DisablePoolContainers();
             foreach (var result in WorldManager.Instance.LoadWorld(slotIndex))
             {
-                yield return (false, result.progress);
+                yield return (false, result.handledUnits);
             }
             PoolManager.Instance.EnablePoolContainers();
             
@@ -263,7 +263,7 @@ namespace MicroTown
             // handled by the else branch.
             var downloadResult = _saveBox.Download(_saveProvider, minProfileSaveVersion, profileSaveVersion);
 
-            if (downloadResult == SystemSaver.BinaryFileSaveProvider.DownloadResult.Success)
+            if (downloadResult == SystemSaver.SaveBox.DownloadResult.Okay)
             {
                 DistributeLoadedDataToSystems(_saveBox, reason);
             }

@@ -1,9 +1,6 @@
 using System;
-using DG.Tweening;
 using JetBrains.Annotations;
-using QuickEye.Audio;
 using QuickSaver;
-using Unity.Mathematics;
 using UnityEngine;
 using QuickCoord;
 using Sirenix.OdinInspector;

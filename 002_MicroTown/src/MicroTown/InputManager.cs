@@ -613,7 +613,7 @@ namespace MicroTown
 
 			Building newBuilding = WorldManager.Instance.World.Buildings.AddBuilding(
 				buildingDefinition, tileUnderMouse.Owner.Coord,
-				DebugManager.Instance.debugEnabled && Input.GetKey(KeyCode.LeftAlt) ? BaseBuilding.State.Operating : BaseBuilding.State.Constructing);
+				DebugManager.Instance.debugEnabled && Input.GetKey(KeyCode.LeftAlt) ? BaseBuilding.State.Ready : BaseBuilding.State.Constructing);
 
 			if (productionSelection != null)
 			{

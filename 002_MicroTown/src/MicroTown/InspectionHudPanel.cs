@@ -4,7 +4,6 @@ using JetBrains.Annotations;
 using OdinExtraAttributes;
 using Sirenix.OdinInspector;
 using UnityEngine;
-using UnityUtility;
 
 namespace MicroTown
 {
@@ -42,10 +41,9 @@ public class InspectionHudPanel : HudPanel
         roadHudInspection.Initialize();
         villagerHudInspection.Initialize();
         zombieHudInspection.Initialize();
-        // Pools start with four instances and grow on demand in Inspect; destroyResetted is passed
-        // so cleared elements are destroyed when reset.
-        _itemHudInspections = new ElementPool<ItemHudInspection>(itemHudInspectionTemplate, 4, destroyResetted: true);
-        _propHudInspections = new ElementPool<PropHudInspection>(propHudInspectionTemplate, 4, destroyResetted: true);
+        // Pools start with four instances and grow on demand in Inspect.
+        _itemHudInspections = new ElementPool<ItemHudInspection>(itemHudInspectionTemplate, 4);
+        _propHudInspections = new ElementPool<PropHudInspection>(propHudInspectionTemplate, 4);
     }
 
     public override void ManagedUpdate(float deltaTime)
@@ -180,12 +178,12 @@ public class InspectionHudPanel : HudPanel
                 switch (units[0].UnitDefinition.designation)
                 {
                     case UnitDefinition.Designation.Villager:
-                        villagerHudInspection.Show(units, grouped: true);
+                        villagerHudInspection.Show(units, full: true);
                         villagerShow = true;
                         break;
 
                     case UnitDefinition.Designation.Zombie:
-                        zombieHudInspection.Show(units, grouped: false);
+                        zombieHudInspection.Show(units, full: false);
                         zombieShow = true;
                         break;
 

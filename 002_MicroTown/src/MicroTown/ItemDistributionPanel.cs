@@ -6,7 +6,6 @@ using QuickPanel;
 using Sirenix.OdinInspector;
 using TMPro;
 using UnityEngine;
-using UnityUtility;
 
 namespace MicroTown
 {

@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using DG.Tweening;
 using JetBrains.Annotations;
-using QuickEye.Grid;
-using QuickEye.Utility;
 using QuickSaver;
 using UnityEngine;
 using QuickCoord;
@@ -123,7 +120,7 @@ namespace MicroTown
         }
 
         [NotNull]
-        public Item AddItem([NotNull] ItemDefinition definition, Coord coord, AdditionReason reason)
+        public Item AddItem([NotNull] ItemDefinition definition, Coord coord, AdditionReason reason = AdditionReason.Unspecified)
         {
             var newItem = new Item(Owner, definition, coord);
             AddEntity(newItem);

@@ -1,10 +1,6 @@
 using System;
-using Components.DataObjects;
-using DG.Tweening;
 using JetBrains.Annotations;
 using QuickCoord;
-using QuickEye.Grid;
-using QuickEye.Utility;
 using QuickSaver;
 using Sirenix.OdinInspector;
 using UnityEngine;
@@ -49,7 +45,7 @@ namespace MicroTown
         public void Damage()
         {
             // Units that are not alive ignore damage, so dying starts only once.
-            if (CurrentState != State.Alive)
+            if (CurrentState != State.Live)
             {
                 return;
             }

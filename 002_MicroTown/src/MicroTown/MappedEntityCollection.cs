@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DG.Tweening;
 using JetBrains.Annotations;
 using QuickCoord;
-using QuickEye.Grid;
-using QuickEye.Utility;
 using Sirenix.OdinInspector;
 using QuickSaver;
 using UnityEngine;

@@ -3,7 +3,6 @@ using OdinExtraAttributes;
 using Sirenix.OdinInspector;
 using TMPro;
 using UnityEngine;
-using UnityUtility;
 
 namespace MicroTown
 {
@@ -112,7 +111,7 @@ public class ObjectiveHudPanel : HudPanel
 
     private string TooltipDescriptionCallback()
     {
-        return CodexManager.Instance.GetFormattedText(WorldManager.Instance.World.ObjectiveManager.Objective.description, linksEnabled: false);
+        return CodexManager.Instance.GetFormattedText(WorldManager.Instance.World.ObjectiveManager.Objective.description);
     }
 }
 }

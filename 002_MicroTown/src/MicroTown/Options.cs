@@ -348,6 +348,13 @@ namespace MicroTown {
 
 		#endregion
 
+		#region ControlsOptions
+
+		private struct ControlsOptions {
+		}
+
+		#endregion
+
 		#region GameplayOptions
 
 		public ScreenshakeManager.ShakeMode GameplayShakeMode {

@@ -142,7 +142,7 @@ namespace MicroTown
                 populationSection.Display(
                     $"{_world.Units.VillagerCount} / {_world.VillagerLimit}",
                     _world.Population == WorldPopulation.Homeless ?
-                        OverviewSection.IconDesignation.Warning : OverviewSection.IconDesignation.Normal);
+                        OverviewSection.IconDesignation.Bad : OverviewSection.IconDesignation.Normal);
                 // The cache is updated only after Display, so an exception inside Display leaves
                 // the old value and the next frame tries again.
                 _lastVillagerCount = _world.Units.VillagerCount;
@@ -156,9 +156,9 @@ namespace MicroTown
                 foodSection.Display(
                     _world.FoodCount.ToString(),
                     _world.Food == WorldFood.Starving ?
-                        OverviewSection.IconDesignation.Warning :
+                        OverviewSection.IconDesignation.Bad :
                         _world.Food == WorldFood.Low ?
-                            OverviewSection.IconDesignation.Normal : OverviewSection.IconDesignation.Positive);
+                            OverviewSection.IconDesignation.Normal : OverviewSection.IconDesignation.Good);
                 _lastFoodCount = _world.FoodCount;
             }
 
@@ -170,13 +170,13 @@ namespace MicroTown
                 happinessSection.Display(
                     $"{_world.TotalHappiness}{(_world.MaxHappiness > 0 ? $" / {_world.MaxHappiness}" : "")}",
                     _world.Happiness == WorldHappiness.Highest ?
-                        OverviewSection.IconDesignation.Special :
+                        OverviewSection.IconDesignation.Great :
                         _world.Happiness == WorldHappiness.High ?
-                            OverviewSection.IconDesignation.Positive :
+                            OverviewSection.IconDesignation.Good :
                             _world.Happiness == WorldHappiness.Low ?
-                                OverviewSection.IconDesignation.Warning :
+                                OverviewSection.IconDesignation.Bad :
                                 _world.Happiness == WorldHappiness.Lowest ?
-                                    OverviewSection.IconDesignation.Critical : OverviewSection.IconDesignation.Normal);
+                                    OverviewSection.IconDesignation.Horrible : OverviewSection.IconDesignation.Normal);
                 _lastTotalHappiness = _world.TotalHappiness;
                 _lastMaxHappiness = _world.MaxHappiness;
             }

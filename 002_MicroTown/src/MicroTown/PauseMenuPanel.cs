@@ -14,7 +14,7 @@ namespace MicroTown
 		/// </summary>
 		public override void ManagedUpdate(float deltaTime)
 		{
-			if (ControlsManager.Instance.IsButtonDown(ControlsManager.ButtonType.Pause))
+			if (ControlsManager.Instance.IsButtonDown(ControlsManager.Action.PauseMenu))
 			{
 				RequestClosing();
 				Game.Instance.Resume();

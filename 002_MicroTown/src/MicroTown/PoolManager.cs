@@ -54,12 +54,12 @@ namespace MicroTown {
 			Instance = this;
 
 			// The numbers are initial pool sizes for each kind, with tiles the largest.
-			_tilePool = new ElementPool<TileWorldObject>(tilePrefab, 10_000, tileContainer);
-			_propPool = new ElementPool<PropWorldObject>(propPrefab, 2_000, propContainer);
+			_tilePool = new ElementPool<TileWorldObject>(tilePrefab, 10_000, tileContainer, false);
+			_propPool = new ElementPool<PropWorldObject>(propPrefab, 2_000, propContainer, false);
 			_buildingPool = new ElementPool<BuildingWorldObject>(buildingPrefab, 1_000, buildingContainer);
-			_itemPool = new ElementPool<ItemWorldObject>(itemPrefab, 3_000, itemContainer);
-			_unitPool = new ElementPool<UnitWorldObject>(unitPrefab, 1_000, unitContainer);
-			_roadPool = new ElementPool<RoadWorldObject>(roadPrefab, 2_000, roadContainer);
+			_itemPool = new ElementPool<ItemWorldObject>(itemPrefab, 3_000, itemContainer, false);
+			_unitPool = new ElementPool<UnitWorldObject>(unitPrefab, 1_000, unitContainer, false);
+			_roadPool = new ElementPool<RoadWorldObject>(roadPrefab, 2_000, roadContainer, false);
 			_extrasPool = new Dictionary<ExtraWorldObject.Designation, List<ExtraWorldObject>>();
 			foreach (ExtraWorldObject.Designation designation in System.Enum.GetValues(typeof(ExtraWorldObject.Designation))) {
 				// None has no prefab, so it gets no list; asking for None throws

@@ -117,7 +117,7 @@ namespace MicroTown
 
         [NotNull] public Prop AddProp(
             [NotNull] PropDefinition definition, Coord coord,
-            ClearMode clearMode, AdditionReason reason)
+            ClearMode clearMode = ClearMode.DontClear, AdditionReason reason = AdditionReason.Unspecified)
         {
             switch (clearMode)
             {

@@ -124,7 +124,7 @@ namespace MicroTown
 
                 // A road with a construction cost lists its needed materials; a no-cost road shows
                 // the no-cost container in their place.
-                if (road.RoadDefinition.constructionCost != ConstructionCost.None)
+                if (road.RoadDefinition.constructionCost != ConstructionCosts.ConstructionCost.None)
                 {
                     // Hiding the no-cost container here matters because a previously displayed
                     // no-cost road may have left it shown.

@@ -142,7 +142,7 @@ namespace MicroTown
                 // The choice between listing materials and showing the none-reclaimable container
                 // depends on the road's construction cost, not on the length of the reclaimable
                 // list.
-                if (road.RoadDefinition.constructionCost != ConstructionCost.None)
+                if (road.RoadDefinition.constructionCost != ConstructionCosts.ConstructionCost.None)
                 {
                     UGUIExtensions.Hide(materialNoneReclaimableContainer);
 

@@ -101,7 +101,7 @@ namespace MicroTown
                     // and the materials reclaimed from the current road.
                     description += CodexManager.Instance.GetFormattedText(Target);
                     description += Environment.NewLine + Environment.NewLine;
-                    if (Target.constructionCost != ConstructionCost.None)
+                    if (Target.constructionCost != ConstructionCosts.ConstructionCost.None)
                     {
                         description += "Cost: ";
                         for (var i = 0; i < Target.constructionMaterials.Count; i++)
@@ -135,7 +135,7 @@ namespace MicroTown
                     description += Environment.NewLine + Environment.NewLine;
                     // Reclaimable materials are listed from the current road's definition, since
                     // deconstructing it comes first.
-                    if (road.RoadDefinition.constructionCost != ConstructionCost.None)
+                    if (road.RoadDefinition.constructionCost != ConstructionCosts.ConstructionCost.None)
                     {
                         description += "Reclaimable materials: ";
                         for (var i = 0; i < road.RoadDefinition.deconstructionMaterials.Count; i++)

@@ -1,6 +1,5 @@
 using System;
 using JetBrains.Annotations;
-using O.Extensions;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using ValidateNotNull = OdinExtraAttributes.ValidateNotNullAttribute;

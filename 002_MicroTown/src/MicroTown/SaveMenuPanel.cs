@@ -79,8 +79,8 @@ namespace MicroTown
 				case SlotManager.SlotState.Save:
 				case SlotManager.SlotState.NoInfo:
 				case SlotManager.SlotState.Missing:
-				case SlotManager.SlotState.SaveButFromPatch:
-				case SlotManager.SlotState.NoInfoButFromPatch:
+				case SlotManager.SlotState.VersionTooHigh:
+				case SlotManager.SlotState.VersionTooLow:
 					if (Game.Instance.Paused)
 					{
 						_selectedSlotIndex = button.SlotIndex;
@@ -107,7 +107,7 @@ namespace MicroTown
 
 		private void DoSave(int slotIndex)
 		{
-			LoadingPanel.Show(Game.Instance.SaveWorld(slotIndex), "Saving...", "Please wait while we crunch the numbers", TipDefinition.Purpose.Gameplay);
+			LoadingPanel.Show(Game.Instance.SaveWorld(slotIndex, true), "Saving...", "Please wait while we crunch the numbers", TipDefinition.Purpose.Gameplay);
 			RequestClosing();
 			// The game resumes as soon as the save starts, and the loading panel covers the save.
 			Game.Instance.Resume();

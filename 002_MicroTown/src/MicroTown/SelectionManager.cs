@@ -1,8 +1,7 @@
 using System;
 using System.Linq;
 using JetBrains.Annotations;
-using MicroTown.QuickCollections;
-using MicroTown.QuickCoord;
+using QuickCoord;
 using Sirenix.OdinInspector;
 using UnityEngine;
 

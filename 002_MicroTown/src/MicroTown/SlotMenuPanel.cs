@@ -1,4 +1,3 @@
-using DG.Tweening;
 using OdinExtraAttributes;
 using Sirenix.OdinInspector;
 using UnityEngine;
@@ -38,7 +37,7 @@ namespace MicroTown {
       for (var i = 0; i < _slotButtons.Count; i++) {
         // When autosaves are hidden, a button whose index maps to a non-Normal designation is
         // never initialized.
-        if (!ShowAutosaveSlots && SlotManager.Instance.SlotIndexToSlotDesignation(i) != SlotManager.SlotDesignation.Normal) {
+        if (!ShowAutosaveSlots && SlotManager.Instance.SlotIndexToSlotDesignation(i) != SlotManager.SlotDesignation.Manual) {
           continue;
         }
         _slotButtons[i].Initialize(i, this);

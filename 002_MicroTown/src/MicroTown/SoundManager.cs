@@ -78,7 +78,7 @@ namespace MicroTown {
 			}
 			else {
 				var source = _worldAudioSources.GetObject();
-				source.transform.position = WorldObject.CoordToPosition(coord.Value);
+				source.transform.position = WorldObject.CoordToPosition(coord.Value, source.transform.position.y);
 				source.Play(clip, entry.volume * _volume);
 			}
 		}

@@ -1,4 +1,3 @@
-using O.Extensions;
 using UnityEngine;
 
 namespace MicroTown

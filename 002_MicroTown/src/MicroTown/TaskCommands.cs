@@ -151,7 +151,7 @@ namespace MicroTown
         /// constructor, so a loaded order is set up the same way as a new one.
         /// </summary>
         public FetchItemFromInputCommand([NotNull] Task task, [NotNull] BuildingSlot buildingSlot, [NotNull] Item item)
-            : base(have: true)
+            : base(newCommand: true)
         {
             Task = task;
             BuildingSlot = buildingSlot;
@@ -212,7 +212,7 @@ namespace MicroTown
         public BuildingSlot BuildingSlot { get; private set; }
 
         public GoToBuildingSlotCommand([NotNull] Task task, [NotNull] BuildingSlot buildingSlot)
-            : base(have: true)
+            : base(newCommand: true)
         {
             Task = task;
             BuildingSlot = buildingSlot;
@@ -242,7 +242,7 @@ namespace MicroTown
         public Road Road { get; private set; }
 
         public GoToRoadCommand([NotNull] Task task, [NotNull] Road road)
-            : base(have: true)
+            : base(newCommand: true)
         {
             Task = task;
             Road = road;

@@ -74,4 +74,11 @@ namespace MicroTown
         [NotNull]
         Tile Tile { get; }
     }
+
+    /// <summary>
+    /// Marks a task whose item, still on the ground, may be given up (the task aborted) by its unit.
+    /// </summary>
+    public interface ITaskWithPotentiallyRelinquishableItem
+    {
+    }
 }

@@ -54,7 +54,7 @@ namespace MicroTown
 			{
 				// Creatures never take tasks, so no worker list is kept for them; reporting a
 				// creature as ready would throw on the missing key.
-				if (occupation != UnitOccupation.Creature)
+				if (occupation != UnitOccupation.None)
 					_availableWorkers.Add(occupation, new List<Unit>());
 			}
 
@@ -116,7 +116,7 @@ namespace MicroTown
 			CountTasks();
 		}
 
-		public void RequestTask([NotNull] Building employer, [NotNull] Task task, TaskPriority priority)
+		public void RequestTask([NotNull] Building employer, [NotNull] Task task, TaskPriority priority = TaskPriority.Normal)
 		{
 			RequestTask(new BuildingEmployer(employer), task, priority);
 		}
@@ -155,7 +155,7 @@ namespace MicroTown
 			finishedTask.employer.TaskCancelled(finishedTask.task);
 		}
 
-		public void AbortActiveTask([NotNull] Task task, [CanBeNull] TaskAbortReason reason)
+		public void AbortActiveTask([NotNull] Task task, [CanBeNull] TaskAbortReason reason = null)
 		{
 			// Throws if the task is not active. The worker is told before the employer.
 			AcceptedTask finishedTask = _acceptedTasks.First(qt => qt.task == task);
@@ -183,7 +183,7 @@ namespace MicroTown
 			_availableWorkers[unit.CurrentOccupation].Remove(unit);
 		}
 
-		public void BuildingBeingAltered([NotNull] Building building, TaskAbortReason abortReason)
+		public void BuildingBeingAltered([NotNull] Building building, TaskAbortReason abortReason = null)
 		{
 			// CancelQueuedTask removes the entry at i, so the index steps back to revisit the
 			// element that moved into that slot.

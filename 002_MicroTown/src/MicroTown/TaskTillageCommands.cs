@@ -26,7 +26,7 @@ namespace MicroTown
 
         public GoToTillTileUnderAuxiliaryBuildingCommand([NotNull] Task task, [NotNull] BuildingSlot buildingSlot,
             [NotNull] Building auxiliaryBuilding)
-            : base(have: true)
+            : base(newCommand: true)
         {
             Task = task;
             BuildingSlot = buildingSlot;

@@ -1,6 +1,5 @@
 using System;
 using JetBrains.Annotations;
-using O.Extensions;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using ValidateNotNull = OdinExtraAttributes.ValidateNotNullAttribute;
@@ -131,7 +130,7 @@ namespace MicroTown
         /// <summary>
         /// Either sprite may be null, and a null sprite leaves that ghost renderer drawing nothing.
         /// </summary>
-        public void SetGhosts([CanBeNull] Sprite objectGhostSprite, [CanBeNull] Sprite tileGhostSprite)
+        public void SetGhosts([CanBeNull] Sprite objectGhostSprite, [CanBeNull] Sprite tileGhostSprite = null)
         {
             objectGhostSpriteRenderer.sprite = objectGhostSprite;
             tileGhostSpriteRenderer.sprite = tileGhostSprite;

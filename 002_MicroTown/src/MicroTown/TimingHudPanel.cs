@@ -26,7 +26,7 @@ namespace MicroTown
 
         public override void ManagedUpdate(float deltaTime)
         {
-            if (WorldManager.Instance.Speed != WorldManager.WorldSpeed.PausedUnresponsive)
+            if (WorldManager.Instance.Speed != GameSpeed.Regular)
             {
                 spedUpIndicatorContainer.Toggle(_blink);
                 _blinkerTimer += deltaTime;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Core;
 using JetBrains.Annotations;
 using QuickPanel;
 using QuickSaver;
@@ -81,7 +80,7 @@ namespace MicroTown
 
             // With no tutorials the lists stay null and no event hook is made; every update
             // returns early in the Disabled state.
-            if (amount != TutorialAmount.None)
+            if (amount != TutorialAmount.Disabled)
             {
                 CurrentState = State.Active;
                 ActiveSteps = new List<ActiveStep>();

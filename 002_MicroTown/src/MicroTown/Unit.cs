@@ -1556,7 +1556,7 @@ namespace MicroTown
 					if (command.Building.HasAnyMaterialForConstruction())
 					{
 						// Did we get any material so far?
-						command.Building.ConsumeInputForConstruction();
+						command.Building.ConsumeInputForConstruction(false);
 						command.Building.ProcessBuildMaterial();
 						SwitchCommand(new ConstructBuildingCommand(command.Task, command.Building), TaskAction.Keep);
 						return;
@@ -1660,7 +1660,7 @@ namespace MicroTown
 			{
 				// Materials are reclaimed after each finished deconstruction step, before the
 				// state is read again.
-				command.Building.ReclaimInputForDeconstruction();
+				command.Building.ReclaimInputForDeconstruction(false);
 				SwitchCommand(new WaitToDeconstructBuildingCommand(command.Task, command.Building), TaskAction.Keep);
 			}
 		}
@@ -1682,7 +1682,7 @@ namespace MicroTown
 					if (command.Road.HasAnyMaterialForConstruction())
 					{
 						// Did we get any material so far?
-						command.Road.ConsumeInputForConstruction();
+						command.Road.ConsumeInputForConstruction(false);
 						command.Road.ProcessBuildMaterial();
 						SwitchCommand(new ConstructRoadCommand(command.Task, command.Road), TaskAction.Keep);
 						return;
@@ -1768,7 +1768,7 @@ namespace MicroTown
 			Face(command.Road.Coord);
 			if (command.Process(deltaTime))
 			{
-				command.Road.ReclaimInputForDeconstruction();
+				command.Road.ReclaimInputForDeconstruction(false);
 				SwitchCommand(new WaitToDeconstructRoadCommand(command.Task, command.Road), TaskAction.Keep);
 			}
 		}

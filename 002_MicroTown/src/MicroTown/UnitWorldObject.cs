@@ -1,6 +1,5 @@
 using System;
 using JetBrains.Annotations;
-using O.Extensions;
 using OdinExtraAttributes;
 using Sirenix.OdinInspector;
 using UnityEngine;

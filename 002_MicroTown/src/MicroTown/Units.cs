@@ -97,9 +97,9 @@ namespace MicroTown
 
             unit.StateChanged -= OnUnitStateChanged;
 
-            // selfDestroy is false because the collection drives the teardown here, not the unit
+            // redeploying is false because the collection drives the teardown here, not the unit
             // itself.
-            unit.Destroy(selfDestroy: false);
+            unit.Destroy(false);
         }
     }
 }

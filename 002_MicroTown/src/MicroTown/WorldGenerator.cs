@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using MicroTown.QuickCoord;
+using QuickCoord;
 using UnityEngine;
 using Random = UnityEngine.Random;
-using TileCoord = MicroTown.QuickCoord.TileCoord;
+using TileCoord = QuickCoord.TileCoord;
 namespace MicroTown
 {
     public class WorldGenerator
@@ -174,7 +174,7 @@ namespace MicroTown
                             var max = Random.Range(1, Mathf.CeilToInt(3f * density));
                             for (var t = 0; t < max; t++)
                             {
-                                var emptyCoord = tile.GetEmptyPropCoord();
+                                var emptyCoord = tile.GetEmptyPropCoord(false);
                                 // A full tile just yields fewer props than rolled. The loop keeps
                                 // going and does not fail.
                                 if (!emptyCoord.HasValue)

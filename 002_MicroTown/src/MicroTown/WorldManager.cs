@@ -195,13 +195,13 @@ namespace MicroTown {
 
 		[Pure]
 		public int GameSpeedToValue(GameSpeed speed) {
-			// Fast, SuperFast and Incredible all currently run 2 ticks per frame.
+			// SpedUp, SpedUpInitial and SpedUpHeld all currently run 2 ticks per frame.
 			switch (speed) {
 				case GameSpeed.Regular:
 					return 1;
-				case GameSpeed.Fast:
-				case GameSpeed.SuperFast:
-				case GameSpeed.Incredible:
+				case GameSpeed.SpedUp:
+				case GameSpeed.SpedUpInitial:
+				case GameSpeed.SpedUpHeld:
 					return 2;
 				default:
 					throw new ArgumentOutOfRangeException(nameof(speed), speed, null);

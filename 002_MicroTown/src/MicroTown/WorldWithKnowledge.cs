@@ -41,7 +41,7 @@ namespace MicroTown
             
         }
 
-        public void IncreaseKnowledge(int amount)
+        public void IncreaseKnowledge(int amount = 1)
         {
             KnowledgeAmount += amount;
             KnowledgeChanged?.Invoke();

@@ -37,7 +37,7 @@ namespace MicroTown
 						// Only tiles within half the width of the centre are drawn, so a square
 						// grid shows as the round world area.
 						if(TileCoord.TileDistanceTo(x, y, w / 2, w / 2) > w / 2) continue;
-						Vector3 p = WorldObject.CoordToPosition((float)x, (float)y);
+						Vector3 p = WorldObject.CoordToPosition((float)x, (float)y, 0f);
 						// Values are used directly as a colour channel, so only values from 0 to 1
 						// show as distinct shades.
 						Gizmos.color = new Color(lastTerrain[x,y], 0f, 0f, 1f);
@@ -52,7 +52,7 @@ namespace MicroTown
 					for (int y = 0; y < w; y++)
 					{
 						if(TileCoord.TileDistanceTo(x, y, w / 2, w / 2) > w / 2) continue;
-						Vector3 p = WorldObject.CoordToPosition((float)x, (float)y);
+						Vector3 p = WorldObject.CoordToPosition((float)x, (float)y, 0f);
 						// Temperature and humidity both use the green channel, so drawing both at
 						// once blends them into one colour.
 						Gizmos.color = new Color(0f, lastTemperature[x,y], 0f, 1f);
@@ -67,7 +67,7 @@ namespace MicroTown
 					for (int y = 0; y < w; y++)
 					{
 						if(TileCoord.TileDistanceTo(x, y, w / 2, w / 2) > w / 2) continue;
-						Vector3 p = WorldObject.CoordToPosition((float)x, (float)y);
+						Vector3 p = WorldObject.CoordToPosition((float)x, (float)y, 0f);
 						Gizmos.color = new Color(0f, lastHumidity[x,y], 0f, 1f);
 						Gizmos.DrawSphere(p, 6.4f);
 					}

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Linq;
 using System.Reflection;
 using JetBrains.Annotations;
@@ -57,6 +58,15 @@ namespace OdinExtraAttributes
 			FieldName = fieldName;
 			Size = size;
 		}
+
+		public override bool Passes(object parent)
+		{
+			var field = parent.GetType()
+				.GetField(FieldName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+			if (field == null)
+				return true;
+			return ((ICollection)field.GetValue(parent)).Count > Size;
+		}
 	}
 
 	[PublicAPI, AttributeUsage(AttributeTargets.Field)]
@@ -70,6 +80,15 @@ namespace OdinExtraAttributes
 		{
 			FieldName = fieldName;
 			Size = size;
+		}
+
+		public override bool Passes(object parent)
+		{
+			var field = parent.GetType()
+				.GetField(FieldName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+			if (field == null)
+				return true;
+			return ((ICollection)field.GetValue(parent)).Count < Size;
 		}
 	}
 
@@ -411,9 +430,9 @@ namespace OdinExtraAttributes
 	}
 
 	[PublicAPI][AttributeUsage(AttributeTargets.Field)]
-	public class ValidateNotNull : Attribute
+	public class ValidateNotNullAttribute : Attribute
 	{
-		public ValidateNotNull() { }
+		public ValidateNotNullAttribute() { }
 	}
 
 	[PublicAPI][AttributeUsage(AttributeTargets.Field)]

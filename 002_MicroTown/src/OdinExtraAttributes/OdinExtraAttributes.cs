@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Reflection;
 using Sirenix.OdinInspector;
 using UnityEngine;
@@ -12,7 +13,7 @@ namespace OdinExtraAttributes {
     public sealed class CheckIfAllAssetsInFolderAreLinked : Attribute { }
 
     /// <summary>
-    /// Only holds the referenced field name and size. No Passes override is shown here.
+    /// Disables the field when the named collection holds more than Size elements.
     /// </summary>
     [AttributeUsage(AttributeTargets.Field)]
     public class DisableIfCollectionSizeBiggerThan : EnableToggleAttribute {
@@ -24,6 +25,15 @@ namespace OdinExtraAttributes {
         public DisableIfCollectionSizeBiggerThan(string fieldName, int size) {
             FieldName = fieldName;
             Size = size;
+        }
+
+        public override bool Passes(object parent) {
+            FieldInfo reference = parent.GetType().GetField(FieldName,
+                BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (reference == null)
+                return true;
+
+            return ((ICollection)reference.GetValue(parent)).Count > Size;
         }
     }
 
@@ -37,6 +47,15 @@ namespace OdinExtraAttributes {
         public DisableIfCollectionSizeSmallerThan(string fieldName, int size) {
             FieldName = fieldName;
             Size = size;
+        }
+
+        public override bool Passes(object parent) {
+            FieldInfo reference = parent.GetType().GetField(FieldName,
+                BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (reference == null)
+                return true;
+
+            return ((ICollection)reference.GetValue(parent)).Count < Size;
         }
     }
 

@@ -293,31 +293,31 @@ namespace QuickPanel
             Panel.InputAction buttonPressed;
             if (uiLeft)
             {
-                buttonPressed = Panel.InputAction.UiLeft;
+                buttonPressed = Panel.InputAction.Left;
             }
             else if (uiRight)
             {
-                buttonPressed = Panel.InputAction.UiRight;
+                buttonPressed = Panel.InputAction.Right;
             }
             else if (uiDown)
             {
-                buttonPressed = Panel.InputAction.UiDown;
+                buttonPressed = Panel.InputAction.Down;
             }
             else if (uiUp)
             {
-                buttonPressed = Panel.InputAction.UiUp;
+                buttonPressed = Panel.InputAction.Up;
             }
             else if (uiCancel)
             {
-                buttonPressed = Panel.InputAction.UiCancel;
+                buttonPressed = Panel.InputAction.Cancel;
             }
             else if (uiSubmit)
             {
-                buttonPressed = Panel.InputAction.UiSubmit;
+                buttonPressed = Panel.InputAction.Sumbit;
             }
             else if (uiClear)
             {
-                buttonPressed = Panel.InputAction.UiClear;
+                buttonPressed = Panel.InputAction.Clear;
             }
             else if (interface1)
             {

@@ -103,9 +103,9 @@ namespace SystemSaver
             // default.
             var read = _streamReader.ReadByte() == (byte) ValueType.Start;
             if (read) {
+                var cont = true;
                 do {
                     var valueType = (ValueType) _streamReader.ReadByte();
-                    var cont = true;
                     switch (valueType) {
                         case ValueType.Int:
                             var c1 = _streamReader.ReadString();

@@ -108,11 +108,11 @@ namespace SystemSaver
             // gives null) or an unknown first line throws rather than loading as empty.
             var read = StringToValueType(_streamReader.ReadLine()) == ValueType.Start;
             if (read) {
+                var cont = true;
                 do {
                     // If END is missing, ReadLine returns null at end of stream and
                     // StringToValueType throws.
                     var valueType = StringToValueType(_streamReader.ReadLine());
-                    var cont = true;
                     switch (valueType) {
                         case ValueType.Int:
                             var c1 = _streamReader.ReadLine();

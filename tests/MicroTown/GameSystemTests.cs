@@ -1,0 +1,140 @@
+using System.Collections.Generic;
+using System.IO;
+using MicroTown;
+using Rewired;
+using SystemSaver;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests.MicroTownGame {
+    [Collection("Engine")]
+    public class GameSystemTests : GameFixture {
+        // Records the hooks Game calls on its systems.
+        private class Probe : GameSystem {
+            public static readonly List<string> Calls = new List<string>();
+            public override void Initialize() => Calls.Add("Initialize");
+            public override void GameStarted() => Calls.Add("GameStarted");
+            public override void WorldStarted(World world) => Calls.Add("WorldStarted");
+            public override void AlwaysUpdate(float deltaTime) => Calls.Add("Always");
+            public override void SystemUpdate(float deltaTime) => Calls.Add("System");
+            public override void GameplayUpdate(float deltaTime) => Calls.Add("Gameplay");
+            public override void GameplayPaused() => Calls.Add("Paused");
+            public override void GameplayPausedUpdate(float deltaTime) => Calls.Add("PausedUpdate");
+            public override void GameplayResumed() => Calls.Add("Resumed");
+            public override void WorldDismantling() => Calls.Add("WorldDismantling");
+        }
+
+        [Fact]
+        public void GameStartsInMenuAndUpdatesItsSystemsByState() {
+            Probe.Calls.Clear();
+            var game = StartGame(typeof(ApplicationManager), typeof(Probe));
+            var switches = new List<(Game.State, Game.State)>();
+            game.GameStateSwitched += (from, to) => switches.Add((from, to));
+
+            Assert.Equal(Game.State.Menu, game.CurrentState);
+            EngineLoop.RunFrame();
+            game.Pause();
+            EngineLoop.RunFrame();
+            game.Resume();
+            EngineLoop.RunFrame();
+
+            Assert.Equal(new[] { "Initialize", "GameStarted", "Always", "System", "Paused", "Always", "PausedUpdate", "Resumed", "Always", "Gameplay" },
+                Probe.Calls);
+            Assert.Equal(new[] { (Game.State.Menu, Game.State.Paused), (Game.State.Paused, Game.State.Playing) }, switches);
+        }
+
+        private static ControlsManager Controls() {
+            var controls = Add<ControlsManager>();
+            controls.rewiredStorage = controls.gameObject.AddComponent<UserDataStore_FakePlayerPrefs>();
+            controls.Initialize();
+            controls.CreateNewData(SaveableGameSystem.CreateReason.NewSave);
+            return controls;
+        }
+
+        [Fact]
+        public void ControlBindingsTravelInTheProfileBlob() {
+            var controls = Controls();
+            var helper = controls.RewiredPlayer.controllers;
+            helper.maps.GetMap<KeyboardMap>(helper.Keyboard.id, 0, 0)
+                .ReplaceOrCreateElementMap(ElementAssignment.KeyboardKeyAssignment(KeyCode.H, ModifierKeyFlags.None, RewiredConsts.Actions.UISubmit, Pole.Positive));
+            Assert.Equal("H", controls.GetKeybindString(RewiredConsts.Actions.UISubmit));
+
+            var box = new SaveBox();
+            box.AppendBlob(controls.GetSaveIdentifier(), controls.GetSaveData(SaveableGameSystem.SaveReason.OptionsChanged));
+            var file = Path.Combine(DataPath, "Profile.sav");
+            box.Upload(new BinaryFileSaveProvider(file), 5);
+            controls.CreateNewData(SaveableGameSystem.CreateReason.NewSave);
+            Assert.Equal("<UNB>", controls.GetKeybindString(RewiredConsts.Actions.UISubmit));
+
+            var read = new SaveBox();
+            read.Download(new BinaryFileSaveProvider(file), 5, 5);
+            controls.DistributeLoadedData(read.GetBlobFor("CO"), SaveableGameSystem.LoadReason.Normal);
+
+            Assert.Equal("H", controls.GetKeybindString(RewiredConsts.Actions.UISubmit));
+            controls.CreateNewData(SaveableGameSystem.CreateReason.NewSave);
+        }
+
+        [Fact]
+        public void BindingsFromBeforeVersionTwoGainTabForSpeedUp() {
+            var controls = Controls();
+            var old = new SaveBlob(1);
+            old.SetStringStringDictionary("REW", new Dictionary<string, string>());
+
+            controls.DistributeLoadedData(old, SaveableGameSystem.LoadReason.Normal);
+
+            Assert.Equal("Tab", controls.GetKeybindString(RewiredConsts.Actions.SpeedUp));
+            controls.CreateNewData(SaveableGameSystem.CreateReason.NewSave);
+        }
+
+        [Fact]
+        public void PooledWorldObjectsThatMustNotBeUpdatedAreNot() {
+            var pools = Add<PoolManager>();
+            pools.tilePrefab = Add<TileWorldObject>();
+            pools.propPrefab = Add<PropWorldObject>();
+            pools.buildingPrefab = Add<BuildingWorldObject>();
+            pools.itemPrefab = Add<ItemWorldObject>();
+            pools.unitPrefab = Add<UnitWorldObject>();
+            pools.roadPrefab = Add<RoadWorldObject>();
+            pools.tileContainer = pools.propContainer = pools.buildingContainer = pools.itemContainer =
+                pools.unitContainer = pools.roadContainer = pools.extrasContainer = pools.transform;
+            Add<WorldManager>().Initialize();
+            pools.Initialize();
+
+            _ = pools.GetTile(pools.tilePrefab);
+            _ = pools.GetProp(pools.propPrefab);
+            _ = pools.GetItem(pools.itemPrefab);
+            _ = pools.GetUnit(pools.unitPrefab);
+            _ = pools.GetRoad(pools.roadPrefab);
+
+            pools.GameplayUpdate(0.1f);
+        }
+
+        [Theory]
+        [InlineData(GameSpeed.Regular, 1)]
+        [InlineData(GameSpeed.SpedUp, 2)]
+        [InlineData(GameSpeed.SpedUpInitial, 2)]
+        [InlineData(GameSpeed.SpedUpHeld, 2)]
+        public void EverySpeedRunsItsTicksPerFrame(GameSpeed speed, int ticks) {
+            Assert.Equal(ticks, Add<WorldManager>().GameSpeedToValue(speed));
+        }
+
+        [Theory]
+        [InlineData(0.456f, "Loading 45 %")]
+        [InlineData(0.999f, "Loading 99 %")]
+        [InlineData(1.5f, "Loading 100 %")]
+        [InlineData(-0.5f, "Loading 0 %")]
+        public void ProgressBarShowsTheWholePercentInItsText(float fill, string label) {
+            var bar = Add<ProgressBar>();
+            bar.maskImage = bar.gameObject.AddComponent<Image>();
+            bar.label = bar.gameObject.AddComponent<TextMeshProUGUI>();
+            bar.text = "Loading %%%";
+
+            bar.fillAmount = fill;
+
+            Assert.Equal(label, bar.label.text);
+            Assert.Equal(System.Math.Clamp(fill, 0f, 1f), bar.maskImage.fillAmount);
+        }
+    }
+}

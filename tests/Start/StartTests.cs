@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using MicroTown;
+using MicroTownStart;
+using SystemSaver;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests.Start {
+    // The game's start as the console program runs it: its scene registration, then frames.
+    [Collection("Engine")]
+    public class StartTests : IDisposable {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "microtown-start-" + Guid.NewGuid().ToString("N"));
+        private string ProfilePath => Path.Combine(_dir, "Profile.sav");
+
+        public StartTests() {
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", _dir);
+            EngineLoop.Reset();
+            Program.RegisterScenes();
+        }
+
+        public void Dispose() {
+            EngineLoop.Reset();
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
+            Directory.Delete(_dir, true);
+        }
+
+        // Loads the first scene and runs frames; returns the bar's labels and what the engine logged
+        // as errors (exceptions in messages are logged and the frame goes on).
+        private (List<string> labels, string errors) Run(int frames = 10) {
+            var labels = new List<string>();
+            var errors = new StringWriter();
+            var stderr = Console.Error;
+            Console.SetError(errors);
+            try {
+                SceneManager.LoadSceneAsync(Program.FirstScene);
+                for (var i = 0; i < frames; i++) {
+                    EngineLoop.RunFrame();
+                    if (Program.Bar != null && !labels.Contains(Program.Bar.label.text))
+                        labels.Add(Program.Bar.label.text);
+                }
+            }
+            finally {
+                Console.SetError(stderr);
+            }
+            return (labels, errors.ToString());
+        }
+
+        private SaveBox ReadProfile() {
+            var box = new SaveBox();
+            Assert.Equal(SaveBox.DownloadResult.Okay, box.Download(new BinaryFileSaveProvider(ProfilePath), 4, 5));
+            return box;
+        }
+
+        [Fact]
+        public void Start_LoadsTheMainSceneWhileTheBarFollowsAndRunsTheMenu() {
+            var (labels, errors) = Run();
+
+            Assert.Equal("Loading 0 %", labels[0]);
+            Assert.True(labels.Count > 2, string.Join(", ", labels));
+            Assert.True(Program.Bar == null, "the first scene is unloaded");
+            Assert.Equal(Game.State.Menu, Game.Instance.CurrentState);
+            Assert.NotNull(WorldManager.Instance);
+            Assert.Equal("", errors);
+        }
+
+        [Fact]
+        public void Profile_IsCreatedOnTheFirstRunAndHandedBackOnTheNext() {
+            Run();
+            var box = ReadProfile();
+            Assert.NotNull(box.GetBlobFor("ST"));
+            Assert.Equal(SlotManager.SlotState.Empty, box.GetBlobFor("SL").GetEnum<SlotManager.SlotState>("S0"));
+
+            box.GetBlobFor("SL").longs["T0"] = 12345;
+            box.Upload(new BinaryFileSaveProvider(ProfilePath), 5);
+            EngineLoop.Reset();
+            Run();
+
+            Assert.Equal(12345, SlotManager.Instance.slots[0].Timestamp);
+        }
+
+        [Theory]
+        [InlineData(0)] // not a profile file at all
+        [InlineData(3)] // older than the oldest profile version read
+        [InlineData(6)] // newer than this game writes
+        public void Profile_UnreadableTooOldOrTooNew_IsReplacedByNewData(int version) {
+            Directory.CreateDirectory(_dir);
+            if (version == 0) {
+                File.WriteAllText(ProfilePath, "not a profile");
+            }
+            else {
+                var old = new SaveBox();
+                old.AppendBlob("SL", new SaveBlob(5));
+                old.Upload(new BinaryFileSaveProvider(ProfilePath), version);
+            }
+
+            Run();
+
+            Assert.Equal(SlotManager.SlotState.Empty, SlotManager.Instance.slots[0].State);
+            Assert.Equal(SlotManager.SlotState.Empty, ReadProfile().GetBlobFor("SL").GetEnum<SlotManager.SlotState>("S0"));
+        }
+    }
+}
