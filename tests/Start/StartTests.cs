@@ -5,6 +5,7 @@ using System.Linq;
 using MicroTown;
 using MicroTownStart;
 using SystemSaver;
+using Tests.MicroTownGame;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -12,20 +13,9 @@ using Xunit;
 namespace Tests.Start {
     // The game's start as the console program runs it: its scene registration, then frames.
     [Collection("Engine")]
-    public class StartTests : IDisposable {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "microtown-start-" + Guid.NewGuid().ToString("N"));
-        private string ProfilePath => Path.Combine(_dir, "Profile.sav");
-
+    public class StartTests : GameFixture {
         public StartTests() {
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", _dir);
-            EngineLoop.Reset();
             Program.RegisterScenes();
-        }
-
-        public void Dispose() {
-            EngineLoop.Reset();
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-            Directory.Delete(_dir, true);
         }
 
         // Loads the first scene and runs frames; returns the bar's labels and what the engine logged
@@ -87,7 +77,6 @@ namespace Tests.Start {
         [InlineData(3)] // older than the oldest profile version read
         [InlineData(6)] // newer than this game writes
         public void Profile_UnreadableTooOldOrTooNew_IsReplacedByNewData(int version) {
-            Directory.CreateDirectory(_dir);
             if (version == 0) {
                 File.WriteAllText(ProfilePath, "not a profile");
             }
