@@ -16,6 +16,7 @@ namespace QuickSaver
 		public readonly MemberInfo member;
 
 		Dictionary<object, object> _valueLookup;
+		ExternalReferences _valueLookupSource;
 		
 		public ExternalTypeRecord(Type type)
 		{
@@ -120,10 +121,10 @@ namespace QuickSaver
 
 		public object GetReferenceUsingValue(object actualValue, ExternalReferences externalReferences)
 		{
-			// The lookup is built on first use and then cached, so references added later are
-			// never seen.
-			if (_valueLookup == null)
+			// The lookup is built on first use in each load and kept for the rest of that load.
+			if (_valueLookupSource != externalReferences)
 			{
+				_valueLookupSource = externalReferences;
 				_valueLookup = new Dictionary<object, object>();
 				for (int j = 0; j < externalReferences.references.Length; j++)
 				{

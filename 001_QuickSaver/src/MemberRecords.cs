@@ -31,6 +31,9 @@ namespace QuickSaver
             const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic |
                 BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly;
 
+            // The type that saves each member name: a base type may not save that name again.
+            var savedBy = new Dictionary<string, Type>();
+
             for (var currentType = type; currentType != null && currentType.GetCustomAttribute<Saveable>() != null; currentType = currentType.BaseType)
             {
                 var members = currentType.GetFields(flags).Cast<MemberInfo>()
@@ -75,6 +78,10 @@ namespace QuickSaver
                                 throw new SaverEventIsMissingBackingFieldException(currentType, eventInfo);
                             break;
                     }
+
+                    if (savedBy.TryGetValue(member.Name, out var derivedType))
+                        throw new SaverCannotSaveMemberAlreadyDeclaredInBaseException(derivedType, member, currentType);
+                    savedBy.Add(member.Name, currentType);
 
                     _records.Add(MemberRecord.Create(member, typeRecords, saveExternal));
                 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 
 namespace QuickSaver
 {
@@ -8,7 +9,7 @@ namespace QuickSaver
 	internal class SaveReferences
 	{
 		/// <summary>
-		/// Uses the default equality of the keys, so types overriding Equals may share an index.
+		/// Keyed by reference identity, so each instance gets its own index.
 		/// </summary>
 		readonly Dictionary<object, int> _indices;
 
@@ -16,7 +17,7 @@ namespace QuickSaver
 
 		public SaveReferences()
 		{
-			_indices = new Dictionary<object, int>();
+			_indices = new Dictionary<object, int>(new ReferenceComparer());
 		}
 
 
@@ -40,6 +41,14 @@ namespace QuickSaver
 		{
 			_indices.Add(instance, _indices.Count);
 			return _indices.Count - 1;
+		}
+
+
+
+		private sealed class ReferenceComparer : IEqualityComparer<object>
+		{
+			public new bool Equals(object x, object y) => ReferenceEquals(x, y);
+			public int GetHashCode(object obj) => RuntimeHelpers.GetHashCode(obj);
 		}
 	}
 }

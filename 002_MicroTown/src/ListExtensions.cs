@@ -313,13 +313,14 @@ public static class ListExtensions {
     [Pure][NotNull]
     public static T2 ExtractBestMatch<T1, T2>([NotNull][ItemNotNull] this IEnumerable<T1> list, Func<T1, T2> selector, Func<T2, T2, bool> comparison, T2 defaultValue = default(T2)) {
         var result = defaultValue;
+        var first  = true;
 
+        // The first item starts the match; after it only the comparison decides.
         foreach (T1 item in list) {
             T2 itemSelector = selector(item);
-            // While the result still equals defaultValue, the next item replaces it without
-            // comparison, so a selected value equal to the default never holds the slot.
-            if (Equals(result, defaultValue) || comparison(itemSelector, result))
+            if (first || comparison(itemSelector, result))
                 result = itemSelector;
+            first = false;
         }
         
         return result;

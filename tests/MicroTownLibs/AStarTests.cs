@@ -62,6 +62,20 @@ namespace Tests.MicroTownLibs {
             }
         }
 
+        // The ends share a row, but the row between them crosses a blocked tile.
+        [Fact]
+        public void Shorten_KeepsThePointAroundABlockedTileBetweenEndsOfOneRow() {
+            _checker.blockedTiles.Add((2, 2));
+            var searcher = new PathSearcher();
+            searcher.Initialize(_checker, 15, 15);
+            var request = new PathRequest(0, 6, 12, 6, _requester, 225, 0, PathCleanupOption.Shorten, 0, 6, 12, 6);
+            request.SetResultingPath(3, new[] { 0, 6, 12 }, new[] { 6, 9, 6 }, searcher);
+
+            request.JustRetrieved();
+
+            Assert.Equal(new[] { 6, 9, 6 }, request.ResultingPathY);
+        }
+
         [Fact]
         public void Search_ThroughAWall_ReportsFailure_AndNoLongerAwaits() {
             for (var y = 0; y < 5; y++) _checker.blockedTiles.Add((2, y));

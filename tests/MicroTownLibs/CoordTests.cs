@@ -54,6 +54,15 @@ namespace Tests.MicroTownLibs {
             Assert.Equal(origin, origin.Shift(Direction.None));
         }
 
+        [Fact]
+        public void Smooth_LeavesPointsWithAFullWindowOfAStraightEvenlySpacedPathInPlace() {
+            var path = new[] { new Coord(0, 0), new Coord(1, 0), new Coord(2, 0), new Coord(3, 0), new Coord(4, 0), new Coord(5, 0) };
+
+            var smoothed = CoordPathSmoother.Smooth(path, 1f);
+
+            for (var i = 2; i < path.Length - 2; i++) Near(i, 0, smoothed[i]);
+        }
+
         [Theory]
         [InlineData(1, -1)]
         [InlineData(0, 0)]

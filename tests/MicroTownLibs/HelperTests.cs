@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using FancySpriter;
+using MicroTown;
+using UnityEngine;
 using Xunit;
 
 namespace Tests.MicroTownLibs {
@@ -60,6 +63,16 @@ namespace Tests.MicroTownLibs {
             Assert.Null(new List<string>().ExtractMin(w => w.Length));
         }
 
+        // The way EmployerBuilding picks the highest auxiliary priority, starting from Low.
+        [Fact]
+        public void ExtractBestMatch_LetsTheComparisonAloneDecideAfterTheFirstItem() {
+            var priorities = new[] { BuildingDefinition.Priority.Low, BuildingDefinition.Priority.Lowest };
+
+            var best = priorities.ExtractBestMatch(p => p, (first, second) => first > second, BuildingDefinition.Priority.Low);
+
+            Assert.Equal(BuildingDefinition.Priority.Low, best);
+        }
+
         [Fact]
         public void PadOrTrimToNumberOfElements_AddsFreshElementsOrDropsFromTheEnd() {
             var lists = new List<List<int>> { new List<int> { 1 } };
@@ -82,6 +95,29 @@ namespace Tests.MicroTownLibs {
             Assert.Equal("b", list.GetRandom(x => x == "b"));
             Assert.Null(list.GetRandom(x => x == "z"));
             Assert.Null(new List<string>().GetRandom());
+        }
+    }
+    [Collection("Engine")]
+    public class SpriteFlasherTests {
+        [Fact]
+        public void Blink_HoldsAtFull_ThenFadesOutToZero() {
+            var flasher = new GameObject("flash").AddComponent<SpriteFlasher>();
+            var sprite = flasher.gameObject.AddComponent<SpriteRenderer>();
+            flasher.channel = SpriteFlasher.Channel.Opacity;
+            flasher.whiteoutPercent = 1f;
+            flasher.Initialize();
+
+            flasher.Blink(0.8f);
+            var values = new List<float>();
+            Frames.Run(0.1f, 10, () => {
+                flasher.ManagedUpdate(0.1f);
+                values.Add(sprite.color.a);
+            });
+
+            Assert.Equal(1f, values[0]);
+            Assert.Equal(values.OrderByDescending(v => v), values);
+            Assert.Contains(values, v => v > 0f && v < 1f);
+            Assert.Equal(0f, values[values.Count - 1]);
         }
     }
 }

@@ -18,6 +18,8 @@ namespace Tests.MicroTownLibs {
             protected override void Closed() => log.Add("Closed");
         }
 
+        public class DialogPanel : TestPanel { }
+
         private readonly PanelManager _manager;
         private readonly RectTransform _container;
         private readonly RectTransform _inputBlocker;
@@ -39,15 +41,9 @@ namespace Tests.MicroTownLibs {
             fader.tweenFade = Group(faderObject, 0, 1);
             fader.tweenUnfade = Group(faderObject, 1, 0);
 
-            var prefab = Rect("confirm panel", null).gameObject;
-            prefab.SetActive(false);
-            var panel = prefab.AddComponent<TestPanel>();
-            panel.panelTweener = prefab.AddComponent<QuickPanelTweener>();
-            panel.defaultFadingSetup = PanelFader.FadingSetup.Fade;
-
             _manager = root.AddComponent<PanelManager>();
             _manager.panelContainer = _container;
-            _manager.panelPrefabs = new List<Panel> { panel };
+            _manager.panelPrefabs = new List<Panel> { Prefab<TestPanel>("confirm panel"), Prefab<DialogPanel>("dialog") };
             _manager.panelSorter = root.AddComponent<HierarchyPanelSorter>();
             _manager.inputBlocker = root.AddComponent<InputBlocker>();
             _manager.inputBlocker.blocker = _inputBlocker;
@@ -56,6 +52,16 @@ namespace Tests.MicroTownLibs {
             _manager.defaultPanelBlocker = Rect("blocker", null).gameObject.AddComponent<DefaultPanelBlocker>();
             _manager.defaultPanelBlocker.blocker = (RectTransform)_manager.defaultPanelBlocker.transform;
             _manager.Initialize();
+        }
+
+        private static T Prefab<T>(string name) where T : Panel {
+            var prefab = Rect(name, null).gameObject;
+            prefab.SetActive(false);
+            var panel = prefab.AddComponent<T>();
+            panel.panelTweener = prefab.AddComponent<QuickPanelTweener>();
+            panel.defaultFadingSetup = PanelFader.FadingSetup.Fade;
+            panel.modality = Panel.Modality.Modal;
+            return panel;
         }
 
         private static RectTransform Rect(string name, Transform parent) {
@@ -129,6 +135,17 @@ namespace Tests.MicroTownLibs {
             Frames6();
             Assert.Equal(new[] { "Initialized", "Opening", "Closing", "Closed" }, panel.log);
             Assert.False(panel.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void OnlyTheTopModalPanelIsInteractable() {
+            var panel = _manager.OpenPanel<TestPanel>();
+            Frames6();
+            var dialog = _manager.OpenPanel<DialogPanel>();
+            Frames6();
+
+            Assert.True(_manager.IsPanelInteractable(dialog));
+            Assert.False(_manager.IsPanelInteractable(panel));
         }
     }
 }

@@ -59,6 +59,20 @@ namespace Tests.QuickSaver {
         [SaveExternal] public City via;
     }
 
+    // Scope "equal": two distinct instances that Equals calls the same.
+    [Saveable("equal")]
+    public class Tag {
+        [Save] public string name;
+        public override bool Equals(object obj) => obj is Tag tag && tag.name == name;
+        public override int GetHashCode() => name.GetHashCode();
+    }
+
+    [Saveable("equal")]
+    public class Label {
+        [Save] public Tag first;
+        [Save] public Tag second;
+    }
+
     // Scope "events": a saved subscriber of a saved event.
     [Saveable("events")]
     public class Board {
@@ -143,5 +157,7 @@ namespace Tests.QuickSaver {
         [Saveable("unmarked-ctor")] public class UnmarkedLoadConstructor { public UnmarkedLoadConstructor() { } public UnmarkedLoadConstructor(int x) { } }
         [Saveable("callback-args")] public class CallbackArguments { [OnLoaded] private void Loaded(string s) { } }
         [Saveable("member-type")] public class UnsaveableMember { [Save] public Uri address; }
+        [Saveable("base-name")] public class Counted { [Save] public int count; }
+        [Saveable("base-name")] public class CountedAgain : Counted { [Save] public new int count; }
     }
 }

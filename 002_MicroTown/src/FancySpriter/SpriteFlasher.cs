@@ -58,7 +58,7 @@ namespace FancySpriter
 						_state = State.Idle;
 					}
 					else
-						SetValue(1f - (_timer / _fadeDuration));
+						SetValue(_timer / _fadeDuration);
 
 					break;
 				default:

@@ -178,9 +178,7 @@ namespace QuickAStar {
             int dx = x2 - x1;
             int dy = y2 - y1;
 
-            // The && binds before ||, so any pair with equal y is accepted without the walk check
-            // below.
-            if (to - from == Mathf.Abs(dx) && x1 == x2 || y1 == y2) return true; // Perfectly Straight
+            if (to - from == Mathf.Abs(dx) && y1 == y2 || to - from == Mathf.Abs(dy) && x1 == x2) return true; // Perfectly Straight
 
             if (to - from == Mathf.Abs(dx) && Mathf.Abs(dx) == Mathf.Abs(dy))
                 return true; // Perfectly Diagonal

@@ -60,9 +60,9 @@ namespace QuickCoord
 			{
 				int neighbours = 0;
 				Coord average = default;
-				// Window is i-2 through i+1, skipping i: three neighbours inside the path, two at
-				// i = 1.
-				for (int j = Mathf.Max(0, i - 2), j_max = Mathf.Min(points.Length, i + 2); j < j_max; j++)
+				// Window is i-2 through i+2, skipping i: four neighbours inside the path, fewer
+				// near the ends.
+				for (int j = Mathf.Max(0, i - 2), j_max = Mathf.Min(points.Length, i + 3); j < j_max; j++)
 				{
 					if (j == i)
 						continue;
@@ -73,7 +73,7 @@ namespace QuickCoord
 
 				var delta = average / (float)neighbours - points[i];
 				// Weighting by neighbours/4 lowers the pull where the window has fewer points;
-				// with strength 1 and three neighbours the point moves 3/4 of the way.
+				// with strength 1 and four neighbours the point moves all the way.
 				newPoints[i] = points[i] + delta * (strength * neighbours / 4f);
 			}
 

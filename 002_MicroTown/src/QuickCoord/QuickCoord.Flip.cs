@@ -26,6 +26,6 @@ namespace QuickCoord
         /// <summary>
         /// Horizontal and vertical flip.
         /// </summary>
-        Both = None
+        Both = Horizontal | Vertical
     }
 }

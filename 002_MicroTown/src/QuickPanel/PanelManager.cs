@@ -260,10 +260,10 @@ namespace QuickPanel
 
         public bool IsPanelInteractable(Panel panel)
         {
-            // The first modal panel found, checking open panels before opening ones, is the only
-            // interactable panel. Every panel is interactable when there is no modal panel.
-            var modalOpen = _openPanels.FirstOrDefault(p => p.modality == Panel.Modality.Modal) ??
-                            _openingPanels.FirstOrDefault(p => p.modality == Panel.Modality.Modal);
+            // The top (last opened) modal panel, checking open panels before opening ones, is the
+            // only interactable panel. Every panel is interactable when there is no modal panel.
+            var modalOpen = _openPanels.LastOrDefault(p => p.modality == Panel.Modality.Modal) ??
+                            _openingPanels.LastOrDefault(p => p.modality == Panel.Modality.Modal);
             return modalOpen == null || modalOpen == panel;
         }
 
