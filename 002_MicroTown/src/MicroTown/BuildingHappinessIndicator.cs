@@ -48,8 +48,8 @@ namespace MicroTown
             bool evalText;
             if (indicatorsCombined)
             {
-                // In combined mode, only whether happiness is non-negative matters.
-                eval = building.HappinessAmount >= 0;
+                // In combined mode, only whether there is any happiness matters.
+                eval = building.HappinessAmount > 0;
                 evalText = eval;
             }
             else

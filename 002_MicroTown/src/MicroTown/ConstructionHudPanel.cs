@@ -110,7 +110,7 @@ namespace MicroTown
                 ConstructionEntryDefinitions.TabEntry tabEntry = DefinitionManager.Instance.constructionEntryDefinitions.tabs[i];
                 if (tabEntry.rows.Any(r => r.items.Any(e => e.RequirementsMet(WorldManager.Instance.World))))
                 {
-                    _constructionTabs[i].Show();
+                    _constructionTabs[i].Show(false);
                 }
                 else
                 {

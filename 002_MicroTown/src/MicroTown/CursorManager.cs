@@ -15,7 +15,7 @@ namespace MicroTown
         public bool grabCursor = true;
 
         /// <summary>
-        /// Only ever assigned alongside _primaryCursorState, so the two always hold the same value.
+        /// The current state; a focus loss frees it without changing _primaryCursorState.
         /// </summary>
         private CursorState _cursorState = CursorState.Free;
         /// <summary>
@@ -118,11 +118,9 @@ namespace MicroTown
         private void ReleaseCursor(bool desired)
         {
             if (!grabCursor) return;
-            // Without desired, only releases when the primary state is already Free, which makes a
-            // focus loss during gameplay leave the cursor hidden.
-            if (!desired && _primaryCursorState != CursorState.Free) return;
             _cursorState = CursorState.Free;
-            _primaryCursorState = _cursorState;
+            // A focus loss (not desired) shows the cursor but keeps the primary state.
+            if (desired) _primaryCursorState = _cursorState;
             Cursor.visible = true;
         }
 

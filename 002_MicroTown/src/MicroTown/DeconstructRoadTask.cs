@@ -4,11 +4,11 @@ using QuickSaver;
 namespace MicroTown
 {
     /// <summary>
-    /// Task: deconstruct a road over WorkDuration. This type implements neither ITaskWithProfession
-    /// nor the output interface, so it has no TaskProfession and no ProducedOutputItem.
+    /// Task: deconstruct a road over WorkDuration, a builder's task. This type does not implement
+    /// the output interface, so it has no ProducedOutputItem.
     /// </summary>
     [Saveable]
-    public class DeconstructRoadTask : Task, ITaskWithRoad, ITaskWithOccupation, ITaskWithPotentialInput
+    public class DeconstructRoadTask : Task, ITaskWithRoad, ITaskWithOccupation, ITaskWithPotentialInput, ITaskWithProfession
     {
 
         /// <summary>
@@ -53,8 +53,15 @@ namespace MicroTown
         /// </summary>
         public UnitOccupation RequiredOccupation
         {
-            // Only the occupation is declared. This task has no profession requirement property.
             get { return UnitOccupation.Worker; }
+        }
+
+        /// <summary>
+        /// The required profession.
+        /// </summary>
+        public UnitProfession TaskProfession
+        {
+            get { return UnitProfession.Builder; }
         }
 
         public override string DescriptionString

@@ -8,7 +8,7 @@ namespace MicroTown
     /// but it has no ITaskWithProfession or output interface.
     /// </summary>
     [Saveable]
-    public class DeliverConstructionItemToRoadTask : Task, ITaskWithRoad, ITaskWithOccupation, ITaskWithPotentialInput, ITaskWithItem
+    public class DeliverConstructionItemToRoadTask : Task, ITaskWithRoad, ITaskWithOccupation, ITaskWithPotentialInput, ITaskWithItem, ITaskWithProfession
     {
 
         /// <summary>
@@ -70,8 +70,6 @@ namespace MicroTown
         /// </summary>
         public UnitProfession TaskProfession
         {
-            // TaskProfession is declared here even though ITaskWithProfession is not listed for
-            // this class.
             get { return UnitProfession.Carrier; }
         }
 

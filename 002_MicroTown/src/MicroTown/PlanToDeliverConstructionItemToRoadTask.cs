@@ -8,7 +8,7 @@ namespace MicroTown
 	/// road tasks on the same road clash.
 	/// </summary>
 	[Saveable]
-	public class PlanToDeliverConstructionItemToRoadTask : Task, ITaskWithRoad, ITaskWithOccupation, ITaskWithPotentialInput, IPlannedDeliveryToRoadTask
+	public class PlanToDeliverConstructionItemToRoadTask : Task, ITaskWithRoad, ITaskWithOccupation, ITaskWithPotentialInput, IPlannedDeliveryToRoadTask, ITaskWithProfession
 	{
 		[Save]
 		public Road Road { get; private set; }

@@ -226,6 +226,7 @@ namespace MicroTown {
 			} else {
 				var extra = extrasPool[extrasPool.Count - 1];
 				extrasPool.RemoveAt(extrasPool.Count - 1);
+				extra.gameObject.SetActive(true);
 				_activeExtras.Add(extra);
 				return extra;
 			}

@@ -83,9 +83,9 @@ namespace MicroTown {
 		
 		private void Shake(float amount) {
 			var shakeMultiplier = ShakeMultiplierFromMode(Options.Instance.GameplayShakeMode);
-			// The multipliers are applied to the max of the current and new amount, so repeated
-			// shakes compound when the product is above 1. In None mode the amplitude becomes 0.
-			_currentAmplitude = Mathf.Max(_currentAmplitude, amount) * overallAmountMultiplier * shakeMultiplier;
+			// The new amount is scaled by the multipliers, then the stronger of it and the current
+			// amplitude is kept. In None mode a new shake adds nothing.
+			_currentAmplitude = Mathf.Max(_currentAmplitude, amount * overallAmountMultiplier * shakeMultiplier);
 			// Each shake turns the direction by a random signed step from the last angle, so
 			// consecutive shakes never point the same way when the minimum is above zero.
 			var angleDiff = UnityEngine.Random.Range(minRandomAngleDifference, maxRandomAngleDifference) * Mathf.Deg2Rad;

@@ -64,14 +64,13 @@ namespace MicroTown
 
                     timestamp.text = FormatExtraSlotInfo(slot);
                     break;
-                // A save from a newer version still stays clickable.
+                // Newer, old, missing and empty slots follow the owner's setting for being clickable.
                 case SlotManager.SlotState.VersionTooHigh:
                     buttonSpriteSwapper.Switch(ButtonSpriteSwapper.Setup.Error);
-                    ownButton.interactable = true;
+                    ownButton.interactable = _owner.AllowClickingEmptyOrMissingOrOutdated;
                     caption.text = "INVALID VERSION (too high)";
                     timestamp.text = FormatExtraSlotInfo(slot);
                     break;
-                // Old, missing and empty slots follow the owner's setting for being clickable.
                 case SlotManager.SlotState.VersionTooLow:
                     buttonSpriteSwapper.Switch(ButtonSpriteSwapper.Setup.Error);
                     ownButton.interactable = _owner.AllowClickingEmptyOrMissingOrOutdated;

@@ -367,8 +367,8 @@ namespace MicroTown
 		}
 
 		/// <summary>
-		/// Only the delivery count is filled in; the other queued counts stay zero, and a
-		/// profession outside the three listed throws.
+		/// Counts the queued deliveries, and the queued regular tasks by profession; a profession
+		/// outside the three listed throws.
 		/// </summary>
 		private void CountTasks()
 		{
@@ -382,9 +382,9 @@ namespace MicroTown
 				{
 					switch (prof.TaskProfession)
 					{
-						case UnitProfession.Generic: continue;
-						case UnitProfession.Worker: continue;
-						case UnitProfession.Builder: continue;
+						case UnitProfession.Generic: QueuedOtherProfessionTaskCount++; break;
+						case UnitProfession.Worker: QueuedWorkTaskCount++; break;
+						case UnitProfession.Builder: QueuedBuildTaskCount++; break;
 						default:
 							throw new ArgumentOutOfRangeException();
 					}

@@ -117,7 +117,7 @@ namespace MicroTown
             if (tm.ActiveSteps.Count > 0)
             {
                 bool targetFound = false;
-                for (int i = 0; i < tm.ActiveSteps.Count; i++)
+                for (int i = 0; i < tm.ActiveSteps.Count && !targetFound; i++)
                 {
                     TutorialManager.ActiveStep step = tm.ActiveSteps[i];
                     // Steps and entries are tried in order, and the first registered target that

@@ -151,8 +151,8 @@ namespace MicroTown {
 		}
 
 		/// <summary>
-		/// Screen height thresholds: from 2160 it gives 2.5x, from 1600 it gives 2x, and above 1200
-		/// it gives 1.5x, so exactly 1200 stays at 1x.
+		/// Screen height thresholds: from 2160 it gives 2.5x, from 1600 it gives 2x, and from 1200
+		/// it gives 1.5x.
 		/// </summary>
 		private UIScale GetBestScale() {
 			if (Screen.height >= 2160) {
@@ -163,7 +163,7 @@ namespace MicroTown {
 				return UIScale.Scaled20x;
 			}
 
-			if (Screen.height > 1200) {
+			if (Screen.height >= 1200) {
 				return UIScale.Scaled15x;
 			}
 

@@ -2391,8 +2391,8 @@ namespace MicroTown
 		}
 
 		/// <summary>
-		/// Returns true only when another idle unit was too close, even if no free coord was found.
-		/// Moving off a building tile returns false.
+		/// Returns true when another idle unit was too close, even if no free coord was found, and
+		/// when a move off a building tile was started.
 		/// </summary>
 		private bool TryShuffleOutOfTheWay()
 		{
@@ -2419,7 +2419,7 @@ namespace MicroTown
 					}
 				}
 
-				return false;
+				return idleCoord != null;
 			}
 
 			// Aaah, underflow
@@ -2748,8 +2748,9 @@ namespace MicroTown
 					break;
 				case PracticeRangedAtAuxiliaryTask practiceRangedAtAuxiliaryTask:
 					SwitchCommand(
-						new GoToAuxiliaryBuildingCommand(assignedTask, practiceRangedAtAuxiliaryTask.BuildingSlot,
-							practiceRangedAtAuxiliaryTask.AuxiliaryBuilding), TaskAction.ExpectingJustAssigned);
+						new FetchWeaponForPracticeAtAuxiliaryCommand(assignedTask, practiceRangedAtAuxiliaryTask.BuildingSlot,
+							practiceRangedAtAuxiliaryTask.AuxiliaryBuilding, practiceRangedAtAuxiliaryTask.Item),
+						TaskAction.ExpectingJustAssigned);
 					break;
 				// auxiliary END
 				// nature START

@@ -84,7 +84,7 @@ namespace MicroTown
                     // With more than six units only a count per occupation is shown, to keep the
                     // text short.
                     foreach (var (occupation, count) in units.CountDistinctFrom(u => u.CurrentOccupation, true))
-                        description += $"* {count} x {UnitDefinition.OccupationToString(occupation, count > 0)}{System.Environment.NewLine}";
+                        description += $"* {count} x {UnitDefinition.OccupationToString(occupation, count > 1)}{System.Environment.NewLine}";
                 }
             }
 

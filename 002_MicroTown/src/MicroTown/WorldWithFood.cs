@@ -178,10 +178,7 @@ namespace MicroTown
             if (Units.VillagerCount == 0)
                 return;
 
-            // The index is picked across all units, not only villagers, so a non-villager can be
-            // chosen once any villager exists.
-            int randomIndex = UnityEngine.Random.Range(0, Units.Entities.Count);
-            Unit unit = Units.Entities[randomIndex];
+            Unit unit = Units.Entities.Where(u => u.UnitDefinition.designation == UnitDefinition.Designation.Villager).GetRandom();
             Units.RemoveUnit(unit);
         }
     }
