@@ -88,8 +88,7 @@ namespace Tests.MicroTownGame {
             controls.CreateNewData(SaveableGameSystem.CreateReason.NewSave);
         }
 
-        [Fact]
-        public void PooledWorldObjectsThatMustNotBeUpdatedAreNot() {
+        private static PoolManager Pools() {
             var pools = Add<PoolManager>();
             pools.tilePrefab = Add<TileWorldObject>();
             pools.propPrefab = Add<PropWorldObject>();
@@ -101,6 +100,12 @@ namespace Tests.MicroTownGame {
                 pools.unitContainer = pools.roadContainer = pools.extrasContainer = pools.transform;
             Add<WorldManager>().Initialize();
             pools.Initialize();
+            return pools;
+        }
+
+        [Fact]
+        public void PooledWorldObjectsThatMustNotBeUpdatedAreNot() {
+            var pools = Pools();
 
             _ = pools.GetTile(pools.tilePrefab);
             _ = pools.GetProp(pools.propPrefab);
@@ -109,6 +114,75 @@ namespace Tests.MicroTownGame {
             _ = pools.GetRoad(pools.roadPrefab);
 
             pools.GameplayUpdate(0.1f);
+        }
+
+        // A building's flag goes back to the pool when its extras clear, and the next one shown reuses it.
+        [Fact]
+        public void ExtraTakenBackFromItsPoolIsShownActive() {
+            var pools = Pools();
+            var flag = Add<FlagWorldObject>();
+            flag.designation = ExtraWorldObject.Designation.Flag;
+            pools.ReturnExtraWorldObject(flag);
+
+            new WorldObjectExtras(new GameObject("extras container").transform).Show(ExtraWorldObject.Designation.Flag);
+
+            Assert.True(flag.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void FocusLossShowsTheCursor_AndFocusGainGrabsOnlyWhatGameplayGrabbed() {
+            var cursor = Add<CursorManager>();
+            cursor.Initialize();
+
+            cursor.GameplayResumed();
+            EngineLoop.SetFocus(false);
+            Assert.True(Cursor.visible);
+            EngineLoop.SetFocus(true);
+            Assert.False(Cursor.visible);
+
+            cursor.GameplayPaused();
+            EngineLoop.SetFocus(false);
+            EngineLoop.SetFocus(true);
+            Assert.True(Cursor.visible);
+        }
+
+        [Fact]
+        public void RepeatedShakesKeepTheStrongestScaledAmount() {
+            Add<Options>().Initialize();
+            Options.Instance.GameplayShakeMode = ScreenshakeManager.ShakeMode.Exaggerated;
+            var shake = Add<ScreenshakeManager>();
+            shake.Initialize();
+            shake.shakeAmounts.someAmount = 1f;
+            shake.overallAmountMultiplier = 1f;
+            shake.shakeDistanceIncreaseSpeed = 1f;
+
+            for (var i = 0; i < 3; i++) shake.ShakeFromSomething();
+            shake.GameplayUpdate(1f);
+
+            Assert.Equal(2f, shake.CameraShakeOffset.magnitude, 4);
+        }
+
+        [Fact]
+        public void AutomaticUIScaleIsOneAndAHalfFrom1200Lines() {
+            var panels = Add<QuickPanel.PanelManager>();
+            panels.panelContainer = panels.gameObject.AddComponent<RectTransform>();
+            panels.panelPrefabs = new List<QuickPanel.Panel>();
+            panels.panelFader = panels.gameObject.AddComponent<QuickPanel.DefaultPanelFader>();
+            var ui = Add<UIManager>();
+            ui.panelManager = panels;
+            ui.canvasScaler = ui.gameObject.AddComponent<CanvasScaler>();
+            ui.Initialize();
+            Add<FontManager>().Initialize();
+            Add<Options>().Initialize();
+
+            Screen.SetResolution(1920, 1200, FullScreenMode.FullScreenWindow);
+            try {
+                ui.AlwaysUpdate(0.1f);
+                Assert.Equal((UIScale.Scaled15x, 1.5f), (ui.CurrentScale, ui.canvasScaler.scaleFactor));
+            }
+            finally {
+                Screen.SetResolution(1920, 1080, FullScreenMode.FullScreenWindow);
+            }
         }
 
         [Theory]

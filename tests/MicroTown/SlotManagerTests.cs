@@ -1,6 +1,10 @@
+using System.Collections.Generic;
 using System.IO;
 using MicroTown;
 using SystemSaver;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using State = MicroTown.SlotManager.SlotState;
 
@@ -73,6 +77,30 @@ namespace Tests.MicroTownGame {
                 var (a, b) = (slots.slots[i], back.slots[i]);
                 Assert.Equal((a.Designation, a.State, a.Timestamp, a.Version), (b.Designation, b.State, b.Timestamp, b.Version));
             }
+        }
+
+        // The load menu lets no outdated slot be clicked, a too-new one included.
+        [Fact]
+        public void TooNewSlotFollowsTheMenuOnBeingClickable() {
+            Loaded(SlotBlob(5, State.Save, 77L, 47));
+            var button = new GameObject("slot button").AddComponent<SlotButton>();
+            button.ownButton = button.gameObject.AddComponent<Button>();
+            button.ownButton.targetGraphic = button.gameObject.AddComponent<Image>();
+            button.caption = new GameObject("caption").AddComponent<TextMeshProUGUI>();
+            button.timestamp = new GameObject("timestamp").AddComponent<TextMeshProUGUI>();
+            var swapper = new GameObject("swapper");
+            swapper.SetActive(false);
+            button.buttonSpriteSwapper = swapper.AddComponent<ButtonSpriteSwapper>();
+            button.buttonSpriteSwapper.button = button.ownButton;
+            button.buttonSpriteSwapper.setups = new List<ButtonSpriteSwapper.SpriteSetup> {
+                new ButtonSpriteSwapper.SpriteSetup { setup = ButtonSpriteSwapper.Setup.Error }
+            };
+
+            button.Initialize(0, Add<LoadMenuPanel>());
+            button.Display();
+
+            Assert.Equal("INVALID VERSION (too high)", button.caption.text);
+            Assert.False(button.ownButton.interactable);
         }
 
         [Theory]

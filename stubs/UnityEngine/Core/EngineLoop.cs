@@ -40,6 +40,16 @@ namespace UnityEngine
             behaviours.RemoveAll(b => b.destroyed);
         }
 
+        /// <summary>The application gains or loses focus: OnApplicationFocus reaches every live script.</summary>
+        public static void SetFocus(bool hasFocus)
+        {
+            foreach (var behaviour in behaviours.ToArray())
+            {
+                var method = FindMessage(behaviour.GetType(), "OnApplicationFocus", typeof(bool));
+                if (behaviour.live && !behaviour.destroyed && method != null) method.Invoke(behaviour, new object[] { hasFocus });
+            }
+        }
+
         /// <summary>
         /// Destroys every object (OnDisable / OnDestroy are sent), drops pending scene loads and
         /// coroutines and sets the time back to zero. Registered scenes stay registered.
@@ -86,12 +96,12 @@ namespace UnityEngine
             return messages;
         }
 
-        private static MethodInfo FindMessage(Type type, string name)
+        private static MethodInfo FindMessage(Type type, string name, params Type[] parameters)
         {
             const BindingFlags flags = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
-                var method = t.GetMethod(name, flags, null, Type.EmptyTypes, null);
+                var method = t.GetMethod(name, flags, null, parameters, null);
                 if (method != null && !method.IsAbstract && !method.ContainsGenericParameters) return method;
             }
             return null;
