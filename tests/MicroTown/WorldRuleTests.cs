@@ -1,0 +1,146 @@
+using System.Collections.Generic;
+using System.Linq;
+using MicroTown;
+using QuickCoord;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests.MicroTownGame {
+    [Collection("Engine")]
+    public class WorldRuleTests : WorldFixture {
+        [Fact]
+        public void StarvationKillsAVillagerAndNeverAZombie() {
+            // A fixed seed keeps the choice of victim repeatable.
+            UnityEngine.Random.InitState(7);
+            var world = NewWorld();
+            var villager = world.Units.AddUnit(Villager, new Coord(1, 1));
+            var zombies = Enumerable.Range(0, 5).Select(i => world.Units.AddUnit(Zombie, new Coord(5, i + 1))).ToList();
+            Definitions.globalValues.unitStarveTime = 1f;
+
+            // One villager eats a food a second, and the world starts with one and stores none.
+            Run(world, 3f);
+
+            Assert.Equal(0, world.Units.VillagerCount);
+            Assert.DoesNotContain(villager, world.Units.Entities);
+            Assert.All(zombies, z => Assert.Contains(z, world.Units.Entities));
+        }
+
+        [Fact]
+        public void QueuedTasksAreCountedByTheirProfession() {
+            var world = NewWorld();
+            world.Roads.AddRoad(DirtRoad, new Coord(2, 2), BaseRoad.State.Deconstructing);
+            world.Buildings.AddBuilding(NewBuilding(BuildingDefinition.Designation.House, 1), new Coord(4, 4), BaseBuilding.State.Ready);
+
+            // The road asks for a builder to take it down, the house for a worker to occupy its slot.
+            world.ManagedUpdate(0.1f);
+
+            Assert.Equal(1, world.TaskManager.QueuedBuildTaskCount);
+            Assert.Equal(1, world.TaskManager.QueuedWorkTaskCount);
+            Assert.Equal(0, world.TaskManager.QueuedOtherProfessionTaskCount);
+        }
+
+        [Fact]
+        public void AWorkerIdlingOnABuildingWalksOffIt() {
+            var world = NewWorld();
+            var house = world.Buildings.AddBuilding(NewBuilding(BuildingDefinition.Designation.House), new Coord(3, 3), BaseBuilding.State.Ready);
+            var worker = world.Units.AddUnit(Villager, house.Coord);
+
+            // The idle check runs half a second after the unit starts idling.
+            Run(world, 0.6f);
+            Assert.IsType<GoToCommand>(worker.Command);
+
+            Run(world, 3f);
+            Assert.Null(world.Buildings.GetFirstAt(worker.Coord.ToTileCoord()));
+        }
+
+        [Fact]
+        public void RangedPracticeStartsByFetchingTheWeaponAndUsesItUp() {
+            var world = NewWorld();
+            var barracksDefinition = NewBuilding(BuildingDefinition.Designation.Barracks, 1);
+            barracksDefinition.inputItems.Add(new BuildingDefinition.InputEntry { item = Bow });
+            var barracks = world.Buildings.AddBuilding(barracksDefinition, new Coord(2, 2), BaseBuilding.State.Ready);
+            var target = world.Buildings.AddBuilding(NewBuilding(BuildingDefinition.Designation.PracticeTarget), new Coord(6, 6), BaseBuilding.State.Ready);
+            // The bow lies in the barracks' input, as a carrier leaves it there.
+            var bow = world.Items.AddItem(Bow, barracks.Coord);
+            bow.StockedToBuildingAsInput(barracks, barracks.Coord);
+            barracks.StockInputItem(bow);
+            var worker = world.Units.AddUnit(Villager, new Coord(2, 5));
+
+            // The barracks has its slot occupied, and the worker then waits there for work.
+            RunUntil(world, () => worker.Command is WaitForTaskAtBuildingCommand);
+            var slot = ((WaitForTaskAtBuildingCommand)worker.Command).BuildingSlot;
+            world.TaskManager.RequestTask(barracks, new PracticeRangedAtAuxiliaryTask(slot, target, bow, 5f));
+            world.ManagedUpdate(0.1f);
+            Assert.IsType<FetchWeaponForPracticeAtAuxiliaryCommand>(worker.Command);
+
+            RunUntil(world, () => worker.Command is GoToAuxiliaryBuildingCommand);
+            Assert.DoesNotContain(bow, world.Items.Entities);
+        }
+
+        // The codex only needs its icons to turn tags into text.
+        private static void StartCodex() {
+            var icon = new Sprite();
+            var codex = Add<CodexManager>();
+            codex.textFormattingSprites = new CodexManager.TextFormattingSprites {
+                populationSprite = icon, lowestHappinessSprite = icon, lowHappinessSprite = icon, normalHappinessSprite = icon,
+                highHappinessSprite = icon, highestHappinessSprite = icon, knowledgeSprite = icon, foodSprite = icon
+            };
+            codex.Initialize();
+        }
+
+        [Fact]
+        public void ALoneUnitOfAnOccupationIsCountedInTheSingular() {
+            var world = NewWorld();
+            var units = Enumerable.Range(0, 7).Select(i => world.Units.AddUnit(Villager, new Coord(i, 1))).ToList();
+            units[0].SwitchOccupation(UnitOccupation.Soldier, Bow);
+            StartCodex();
+            Definitions.unitDefinitions = new UnitDefinitions { definitions = new List<UnitDefinition> { Villager } };
+            var inspection = Add<UnitHudInspection>();
+            inspection.iconDisplay = inspection.gameObject.AddComponent<EntityIconDisplay>();
+            var icon = new GameObject("icon").AddComponent<Image>();
+            inspection.iconDisplay.tileImage = inspection.iconDisplay.buildingImage = inspection.iconDisplay.propImage =
+                inspection.iconDisplay.itemImage = inspection.iconDisplay.unitImage = icon;
+            inspection.iconDisplay.roadImages = new List<Image>();
+            inspection.captionText = inspection.gameObject.AddComponent<TextMeshProUGUI>();
+            inspection.descriptionText = inspection.gameObject.AddComponent<TextMeshProUGUI>();
+
+            inspection.Show(units, true);
+
+            var newLine = System.Environment.NewLine;
+            Assert.Equal("* 6 x workers" + newLine + "* 1 x soldier" + newLine, inspection.descriptionText.text);
+        }
+
+        [Fact]
+        public void ACombinedHappinessIndicatorLooksHappyOnlyAboveZero() {
+            var tavernDefinition = NewBuilding(BuildingDefinition.Designation.Tavern);
+            tavernDefinition.producesHappiness = tavernDefinition.happinessIsAllocated = true;
+            tavernDefinition.happinessProduction = BuildingDefinition.HappinessProduction.Allocated;
+            tavernDefinition.happinessCapacity = tavernDefinition.happinessAllocation = 1;
+            Definitions.buildingDefinitions.definitions.Add(tavernDefinition);
+            var world = NewWorld();
+            var tavern = world.Buildings.AddBuilding(tavernDefinition, new Coord(3, 3), BaseBuilding.State.Ready);
+            StartCodex();
+            var indicator = Add<BuildingHappinessIndicator>();
+            indicator.container = new GameObject("container").AddComponent<RectTransform>();
+            indicator.iconImage = indicator.gameObject.AddComponent<Image>();
+            indicator.happySprite = new Sprite { name = "happy" };
+            indicator.unhappySprite = new Sprite { name = "unhappy" };
+            indicator.tooltipProvider = indicator.gameObject.AddComponent<ManualTooltipProvider>();
+            var button = new GameObject("button");
+            button.SetActive(false);
+            var swapper = indicator.buttonSpriteSwapper = button.AddComponent<ButtonSpriteSwapper>();
+            swapper.button = button.AddComponent<Button>();
+            swapper.button.targetGraphic = button.AddComponent<Image>();
+            swapper.setups = new[] { ButtonSpriteSwapper.Setup.Normal, ButtonSpriteSwapper.Setup.Dimmed, ButtonSpriteSwapper.Setup.Highlighted }
+                .Select(setup => new ButtonSpriteSwapper.SpriteSetup { setup = setup, normalSprite = new Sprite() }).ToList();
+            button.SetActive(true);
+
+            indicator.Display(tavern, 1, true);
+
+            Assert.Equal(0, tavern.HappinessAmount);
+            Assert.Same(indicator.unhappySprite, indicator.iconImage.sprite);
+        }
+    }
+}
