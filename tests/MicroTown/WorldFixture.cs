@@ -94,9 +94,10 @@ namespace Tests.MicroTownGame {
             Definitions.Initialize();
         }
 
-        // A world of size x size grass tiles, as the generator would leave it before any props.
-        protected World NewWorld(int size = 8) {
-            var world = new World(size, size, ObjectiveDefinition.Designation.Sandbox, TutorialAmount.Disabled);
+        // A world of size x size grass tiles, as the generator would leave it before any props;
+        // its tutorial is off unless asked for.
+        protected World NewWorld(int size = 8, TutorialAmount tutorials = TutorialAmount.Disabled) {
+            var world = new World(size, size, ObjectiveDefinition.Designation.Sandbox, tutorials);
             for (var x = 0; x < size; x++) {
                 for (var y = 0; y < size; y++) {
                     world.Tiles.AddTile(_grass, new TileCoord(x, y));
@@ -129,7 +130,7 @@ namespace Tests.MicroTownGame {
             };
         }
 
-        private ItemDefinition NewItem(ItemDefinition.Designation designation) {
+        protected ItemDefinition NewItem(ItemDefinition.Designation designation) {
             return new ItemDefinition {
                 designation = designation, prefab = _pools.itemPrefab, stackSprites = new List<Sprite> { null, null, null, null }
             };

@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using MicroTown;
 using QuickCoord;
+using QuickPanel;
+using QuickSaver;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -141,6 +143,146 @@ namespace Tests.MicroTownGame {
 
             Assert.Equal(0, tavern.HappinessAmount);
             Assert.Same(indicator.unhappySprite, indicator.iconImage.sprite);
+        }
+
+        [Fact]
+        public void AUnitCarryingMaterialToARoadIsCountedAsACarrier() {
+            var plank = NewItem(ItemDefinition.Designation.Plank);
+            Definitions.itemDefinitions.definitions.Add(plank);
+            Definitions.constructionCosts = new ConstructionCosts {
+                materials = new List<ItemDefinition> { plank },
+                entries = new List<ConstructionCosts.CostEntry> {
+                    new ConstructionCosts.CostEntry {
+                        cost = ConstructionCosts.ConstructionCost.StoneRoad,
+                        constructAmounts = new List<int> { 1 }, deconstructAmounts = new List<int> { 0 }
+                    }
+                }
+            };
+            DirtRoad.constructionCost = ConstructionCosts.ConstructionCost.StoneRoad;
+            DirtRoad.Initialize();
+            var world = NewWorld();
+            world.Roads.AddRoad(DirtRoad, new Coord(2, 2), BaseRoad.State.Constructing);
+            world.Items.AddItem(plank, new Coord(6, 6));
+            var carrier = world.Units.AddUnit(Villager, new Coord(5, 5));
+
+            RunUntil(world, () => carrier.Command is CarryItemForConstructingAtRoadCommand);
+            world.ManagedUpdate(0.1f);
+
+            Assert.Equal((1, 0), (world.TaskManager.CarrierCount, world.TaskManager.OtherProfessionCount));
+        }
+
+        // The world manager takes a world only from a save, so the world goes through slot 0 as
+        // a loaded game would.
+        private World StartInWorldManager(World world) {
+            Definitions.unitDefinitions = new UnitDefinitions { definitions = new List<UnitDefinition> { Villager, Zombie } };
+            Definitions.tutorialDefinitions ??= new TutorialDefinitions { definitions = new List<TutorialDefinition>() };
+            Add<ApplicationManager>().Initialize();
+            var manager = Add<WorldManager>();
+            manager.Initialize();
+            new Saver<World>(WorldManager.saveVersion).SaveAll(world, new BinaryFileSaveWriter(WorldManager.GetSaveFileName(0)));
+            foreach (var _ in manager.LoadWorld(0)) { }
+            return manager.World;
+        }
+
+        // As PanelManager creates a panel and then opens it, with the default tweener.
+        private static void Open(Panel panel) {
+            panel.panelTweener = panel.gameObject.AddComponent<DefaultPanelTweener>();
+            panel.panelTweener.Initialize(panel);
+            panel.BaseInitialized();
+            panel.Initialized();
+            panel.RequestOpening();
+        }
+
+        private static RectTransform NewRect(string name) => new GameObject(name).AddComponent<RectTransform>();
+
+        private static TutorialDefinition Step(TutorialDefinition.Designation designation, TutorialArrowTarget.Designation target) {
+            return new TutorialDefinition {
+                designation = designation, description = designation.ToString(), prerequisiteSteps = new List<TutorialDefinition>(),
+                conditions = new List<TutorialDefinition.ConditionEntry> {
+                    new TutorialDefinition.ConditionEntry { condition = TutorialDefinition.ConditionEntry.Condition.ManualCompletion }
+                },
+                arrowEntries = new List<TutorialDefinition.ArrowEntry> { new TutorialDefinition.ArrowEntry { designation = target } }
+            };
+        }
+
+        private static TutorialArrowTarget ArrowTarget(TutorialArrowTarget.Designation designation, Vector2 offset) {
+            var target = NewRect(designation.ToString()).gameObject.AddComponent<TutorialArrowTarget>();
+            target.designation = designation;
+            target.direction = TutorialArrowTarget.ArrowDirection.Down;
+            target.offset = offset;
+            return target;
+        }
+
+        [Fact]
+        public void TheTutorialArrowPointsAtTheFirstActiveStepsTarget() {
+            Definitions.tutorialDefinitions = new TutorialDefinitions {
+                definitions = new List<TutorialDefinition> {
+                    Step(TutorialDefinition.Designation.Welcome1, TutorialArrowTarget.Designation.Goals),
+                    Step(TutorialDefinition.Designation.Welcome2, TutorialArrowTarget.Designation.OverviewSection)
+                }
+            };
+            var world = StartInWorldManager(NewWorld(tutorials: TutorialAmount.Full));
+            // The first tutorial check makes both steps active, in their order.
+            world.ManagedUpdate(0.1f);
+            var first = ArrowTarget(TutorialArrowTarget.Designation.Goals, new Vector2(10f, 0f));
+            ArrowTarget(TutorialArrowTarget.Designation.OverviewSection, new Vector2(0f, 10f));
+            StartCodex();
+            var panel = Add<TutorialHudPanel>();
+            var display = panel.tutorialDisplayTemplate = NewRect("display").gameObject.AddComponent<TutorialDisplay>();
+            display.container = display.continueButtonContainer = display.GetComponent<RectTransform>();
+            display.text = display.gameObject.AddComponent<TextMeshProUGUI>();
+            panel.tutorialArrow = Add<TutorialArrow>();
+            panel.tutorialArrow.movableContainer = NewRect("movable");
+            panel.tutorialArrow.rotatableContainer = NewRect("rotatable");
+
+            Open(panel);
+
+            Assert.Equal(2, world.TutorialManager.ActiveSteps.Count);
+            Assert.Equal(first.offset, panel.tutorialArrow.movableContainer.anchoredPosition);
+        }
+
+        [Fact]
+        public void AnOpenedConstructionPanelShowsItsTabsUnlockedAndNumbered() {
+            DirtRoad.requirements = new Requirements();
+            var row = new ConstructionEntryDefinitions.RowEntry {
+                items = new List<ConstructionEntryDefinitions.ItemEntry> {
+                    new ConstructionEntryDefinitions.ItemEntry { designation = ConstructionEntryDefinitions.Designation.Road, roadDefinition = DirtRoad }
+                }
+            };
+            var tabEntry = new ConstructionEntryDefinitions.TabEntry {
+                tooltipCaption = "Roads", tooltipContainer = "Roads", rows = new List<ConstructionEntryDefinitions.RowEntry> { row }
+            };
+            Definitions.constructionEntryDefinitions = new ConstructionEntryDefinitions {
+                tabs = new List<ConstructionEntryDefinitions.TabEntry> { tabEntry, tabEntry }
+            };
+            StartInWorldManager(NewWorld());
+            StartCodex();
+            var panel = Add<ConstructionHudPanel>();
+            var tabs = NewRect("tabs");
+            // The tab wakes when it is first shown, as the template is left inactive.
+            var tabObject = NewRect("tab").gameObject;
+            tabObject.SetActive(false);
+            var tab = panel.tabTemplate = tabObject.AddComponent<ConstructionTab>();
+            tab.transform.SetParent(tabs, false);
+            tab.container = tab.GetComponent<RectTransform>();
+            tab.iconImage = tab.gameObject.AddComponent<Image>();
+            tab.tooltipProvider = tab.gameObject.AddComponent<ManualTooltipProvider>();
+            tab.tutorialArrowTarget = tab.gameObject.AddComponent<TutorialArrowTarget>();
+            var swapper = tab.buttonSpriteSwapper = tab.gameObject.AddComponent<ButtonSpriteSwapper>();
+            // Highlighted until shown, so that showing has to put the unselected look on.
+            swapper.defaultStep = ButtonSpriteSwapper.Setup.Highlighted;
+            swapper.button = tab.gameObject.AddComponent<Button>();
+            swapper.button.targetGraphic = tab.iconImage;
+            swapper.setups = new[] { ButtonSpriteSwapper.Setup.Normal, ButtonSpriteSwapper.Setup.Dimmed, ButtonSpriteSwapper.Setup.Highlighted }
+                .Select(setup => new ButtonSpriteSwapper.SpriteSetup { setup = setup, normalSprite = new Sprite { name = setup.ToString() } }).ToList();
+            panel.buttons = NewRect("buttons").gameObject.AddComponent<ConstructionButtons>();
+            panel.buttons.container = panel.buttons.GetComponent<RectTransform>();
+            panel.buttons.constructionButtonTemplate = NewRect("button").gameObject.AddComponent<ConstructionButton>();
+
+            Open(panel);
+
+            var second = tabs.GetComponentsInChildren<ConstructionTab>(true).Single(t => t.TabIndex == 1);
+            Assert.Equal((2, "Normal"), (second.tutorialArrowTarget.Index, second.iconImage.sprite.name));
         }
     }
 }
