@@ -114,6 +114,12 @@ namespace Tests.MicroTownGame {
             Assert.Equal("* 6 x workers" + newLine + "* 1 x soldier" + newLine, inspection.descriptionText.text);
         }
 
+        // The looks a button switches between, each sprite named after its look.
+        private static List<ButtonSpriteSwapper.SpriteSetup> Looks() {
+            return new[] { ButtonSpriteSwapper.Setup.Normal, ButtonSpriteSwapper.Setup.Dimmed, ButtonSpriteSwapper.Setup.Highlighted }
+                .Select(setup => new ButtonSpriteSwapper.SpriteSetup { setup = setup, normalSprite = new Sprite { name = setup.ToString() } }).ToList();
+        }
+
         [Fact]
         public void ACombinedHappinessIndicatorLooksHappyOnlyAboveZero() {
             var tavernDefinition = NewBuilding(BuildingDefinition.Designation.Tavern);
@@ -135,8 +141,7 @@ namespace Tests.MicroTownGame {
             var swapper = indicator.buttonSpriteSwapper = button.AddComponent<ButtonSpriteSwapper>();
             swapper.button = button.AddComponent<Button>();
             swapper.button.targetGraphic = button.AddComponent<Image>();
-            swapper.setups = new[] { ButtonSpriteSwapper.Setup.Normal, ButtonSpriteSwapper.Setup.Dimmed, ButtonSpriteSwapper.Setup.Highlighted }
-                .Select(setup => new ButtonSpriteSwapper.SpriteSetup { setup = setup, normalSprite = new Sprite() }).ToList();
+            swapper.setups = Looks();
             button.SetActive(true);
 
             indicator.Display(tavern, 1, true);
@@ -273,8 +278,7 @@ namespace Tests.MicroTownGame {
             swapper.defaultStep = ButtonSpriteSwapper.Setup.Highlighted;
             swapper.button = tab.gameObject.AddComponent<Button>();
             swapper.button.targetGraphic = tab.iconImage;
-            swapper.setups = new[] { ButtonSpriteSwapper.Setup.Normal, ButtonSpriteSwapper.Setup.Dimmed, ButtonSpriteSwapper.Setup.Highlighted }
-                .Select(setup => new ButtonSpriteSwapper.SpriteSetup { setup = setup, normalSprite = new Sprite { name = setup.ToString() } }).ToList();
+            swapper.setups = Looks();
             panel.buttons = NewRect("buttons").gameObject.AddComponent<ConstructionButtons>();
             panel.buttons.container = panel.buttons.GetComponent<RectTransform>();
             panel.buttons.constructionButtonTemplate = NewRect("button").gameObject.AddComponent<ConstructionButton>();

@@ -44,10 +44,7 @@ namespace UnityEngine
         public static void SetFocus(bool hasFocus)
         {
             foreach (var behaviour in behaviours.ToArray())
-            {
-                var method = FindMessage(behaviour.GetType(), "OnApplicationFocus", typeof(bool));
-                if (behaviour.live && !behaviour.destroyed && method != null) method.Invoke(behaviour, new object[] { hasFocus });
-            }
+                if (behaviour.live && !behaviour.destroyed) Send(behaviour, MessagesOf(behaviour).OnApplicationFocus, hasFocus);
         }
 
         /// <summary>
@@ -72,7 +69,7 @@ namespace UnityEngine
 
         private sealed class Messages
         {
-            public MethodInfo Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy;
+            public MethodInfo Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationFocus;
         }
 
         private static readonly Dictionary<Type, Messages> MessageCache = new Dictionary<Type, Messages>();
@@ -91,6 +88,7 @@ namespace UnityEngine
                 LateUpdate = FindMessage(type, "LateUpdate"),
                 OnDisable = FindMessage(type, "OnDisable"),
                 OnDestroy = FindMessage(type, "OnDestroy"),
+                OnApplicationFocus = FindMessage(type, "OnApplicationFocus", typeof(bool)),
             };
             MessageCache[type] = messages;
             return messages;
@@ -108,13 +106,13 @@ namespace UnityEngine
         }
 
         // Sends a message; an exception is logged and the loop goes on, as the engine does.
-        private static void Send(MonoBehaviour behaviour, MethodInfo method)
+        private static void Send(MonoBehaviour behaviour, MethodInfo method, params object[] arguments)
         {
             if (method == null) return;
             object result;
             try
             {
-                result = method.Invoke(behaviour, null);
+                result = method.Invoke(behaviour, arguments);
             }
             catch (TargetInvocationException e)
             {
