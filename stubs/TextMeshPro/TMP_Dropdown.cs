@@ -1,4 +1,4 @@
-// Stand-in for TextMeshPro (TMPro.TMP_Dropdown), written from this game's calls: holds its options and the selected index, and tells onValueChanged's listeners when the index changes.
+// Stand-in for TextMeshPro (TMPro.TMP_Dropdown), written from this game's calls: holds its options and the selected index.
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -29,17 +29,17 @@ namespace TMPro
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
 
         /// <summary>
-        /// The selected index, kept within the options; a change is sent to onValueChanged.
+        /// The selected index, kept within the options.
         /// </summary>
         public int value
         {
             get => _value;
-            set => Set(value, true);
+            set => Set(value);
         }
 
         public void SetValueWithoutNotify(int input)
         {
-            Set(input, false);
+            Set(input);
         }
 
         public void ClearOptions()
@@ -53,18 +53,13 @@ namespace TMPro
             _options.AddRange(options);
         }
 
-        private void Set(int input, bool sendCallback)
+        private void Set(int input)
         {
             if (input > _options.Count - 1)
                 input = _options.Count - 1;
             if (input < 0)
                 input = 0;
-            if (input == _value)
-                return;
-
             _value = input;
-            if (sendCallback)
-                onValueChanged.Invoke(_value);
         }
     }
 }

@@ -6,8 +6,6 @@ namespace UnityEngine
 {
     public static class Application
     {
-        internal static bool quitRequested;
-
         /// <summary>
         /// A writable folder, created if missing: the one the environment variable
         /// UNITY_PERSISTENT_DATA_PATH names, else "MicroTown" in the user's local application
@@ -40,7 +38,9 @@ namespace UnityEngine
         // Nothing is opened; the address is logged.
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
 
-        // Only noted: the host decides when to stop running frames.
-        public static void Quit() => quitRequested = true;
+        // Nothing happens: the host decides when to stop running frames.
+        public static void Quit()
+        {
+        }
     }
 }

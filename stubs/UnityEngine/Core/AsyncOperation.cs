@@ -6,7 +6,7 @@ namespace UnityEngine
     /// <summary>
     /// The state of a scene load: progress rises over frames to 1, then isDone and completed.
     /// </summary>
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         private Action<AsyncOperation> _completed;
 

@@ -20,8 +20,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => _enabled && !destroyed && gameObject.activeInHierarchy;
-
         // Only the instantiate code sets the state directly, before the clone comes alive.
         internal void SetEnabledQuietly(bool value) => _enabled = value;
     }

@@ -1,5 +1,4 @@
 // Stand-in for Unity's engine (UnityEngine.Component), written from this game's calls.
-using System;
 
 namespace UnityEngine
 {
@@ -24,11 +23,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
 
-        public Component GetComponent(Type type) => _gameObject.GetComponent(type);
-
         public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
-
-        public T GetComponentInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentInChildren<T>(includeInactive);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentsInChildren<T>(includeInactive);
 

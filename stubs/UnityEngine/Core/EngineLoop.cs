@@ -11,31 +11,24 @@ namespace UnityEngine
 {
     /// <summary>
     /// The engine's frame loop, which a host calls once per frame in place of the engine: scene
-    /// loads advance, Start reaches new scripts, then Update, coroutines, LateUpdate, coroutines
-    /// waiting for the end of the frame, and the objects destroyed during the frame go.
+    /// loads advance, Start reaches new scripts, then Update and LateUpdate.
     /// </summary>
     public static class EngineLoop
     {
         internal static readonly List<GameObject> gameObjects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
-        internal static readonly List<Object> pendingDestroy = new List<Object>();
-        internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 
         // Set while a scene is built: its scripts wake together once all its objects exist.
         internal static bool holdAwake;
 
-        /// <summary>Runs one frame that lasts deltaTime seconds (before Time.timeScale).</summary>
+        /// <summary>Runs one frame that lasts deltaTime seconds.</summary>
         public static void RunFrame(float deltaTime = 1f / 60f)
         {
             Time.BeginFrame(deltaTime);
             SceneManager.AdvanceLoads();
             RunStarts();
-            Send(m => m.FixedUpdate);
             Send(m => m.Update);
-            StepCoroutines(false);
             Send(m => m.LateUpdate);
-            StepCoroutines(true);
-            DestroyPending();
             gameObjects.RemoveAll(g => g.destroyed);
             behaviours.RemoveAll(b => b.destroyed);
         }
@@ -48,8 +41,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Destroys every object (OnDisable / OnDestroy are sent), drops pending scene loads and
-        /// coroutines and sets the time back to zero. Registered scenes stay registered.
+        /// Destroys every object (OnDisable / OnDestroy are sent), drops pending scene loads
+        /// and sets the time back to zero. Registered scenes stay registered.
         /// </summary>
         public static void Reset()
         {
@@ -57,11 +50,8 @@ namespace UnityEngine
                 if (!gameObject.destroyed && gameObject.transform.parent == null) DestroyNow(gameObject);
             gameObjects.Clear();
             behaviours.Clear();
-            pendingDestroy.Clear();
-            coroutines.Clear();
             SceneManager.ResetLoads();
             Time.Reset();
-            Application.quitRequested = false;
             holdAwake = false;
         }
 
@@ -69,7 +59,7 @@ namespace UnityEngine
 
         private sealed class Messages
         {
-            public MethodInfo Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationFocus;
+            public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationFocus;
         }
 
         private static readonly Dictionary<Type, Messages> MessageCache = new Dictionary<Type, Messages>();
@@ -83,7 +73,6 @@ namespace UnityEngine
                 Awake = FindMessage(type, "Awake"),
                 OnEnable = FindMessage(type, "OnEnable"),
                 Start = FindMessage(type, "Start"),
-                FixedUpdate = FindMessage(type, "FixedUpdate"),
                 Update = FindMessage(type, "Update"),
                 LateUpdate = FindMessage(type, "LateUpdate"),
                 OnDisable = FindMessage(type, "OnDisable"),
@@ -109,17 +98,14 @@ namespace UnityEngine
         private static void Send(MonoBehaviour behaviour, MethodInfo method, params object[] arguments)
         {
             if (method == null) return;
-            object result;
             try
             {
-                result = method.Invoke(behaviour, arguments);
+                method.Invoke(behaviour, arguments);
             }
             catch (TargetInvocationException e)
             {
                 Debug.LogException(e.InnerException ?? e);
-                return;
             }
-            if (result is IEnumerator routine && method.Name == "Start") StartCoroutine(behaviour, routine);
         }
 
         private static void Send(Func<Messages, MethodInfo> message)
@@ -182,9 +168,7 @@ namespace UnityEngine
         {
             foreach (var component in gameObject.components.ToArray())
             {
-                if (!(component is MonoBehaviour behaviour)) continue;
-                coroutines.RemoveAll(c => c.owner == behaviour);
-                if (!behaviour.live) continue;
+                if (!(component is MonoBehaviour behaviour) || !behaviour.live) continue;
                 behaviour.live = false;
                 Send(behaviour, MessagesOf(behaviour).OnDisable);
             }
@@ -212,16 +196,6 @@ namespace UnityEngine
 
         // ---- destruction ----
 
-        private static void DestroyPending()
-        {
-            while (pendingDestroy.Count > 0)
-            {
-                var batch = pendingDestroy.ToArray();
-                pendingDestroy.Clear();
-                foreach (var obj in batch) DestroyNow(obj);
-            }
-        }
-
         internal static void DestroyNow(Object obj)
         {
             if ((object)obj == null || obj.destroyed) return;
@@ -248,7 +222,6 @@ namespace UnityEngine
                 case Component component:
                     if (component is MonoBehaviour mono)
                     {
-                        coroutines.RemoveAll(c => c.owner == mono);
                         if (mono.live)
                         {
                             mono.live = false;
@@ -459,51 +432,6 @@ namespace UnityEngine
                 : FormatterServices.GetUninitializedObject(type);
             CopyFields(value, clone, map, depth + 1);
             return clone;
-        }
-
-        // ---- coroutines ----
-
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            if (routine == null) throw new ArgumentNullException(nameof(routine));
-            if (!owner.gameObject.activeInHierarchy)
-            {
-                Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
-                return null;
-            }
-            var coroutine = new Coroutine(owner, routine);
-            coroutines.Add(coroutine);
-            coroutine.Step();
-            return coroutine;
-        }
-
-        internal static void StopCoroutine(MonoBehaviour owner, Coroutine routine)
-        {
-            if (routine == null) return;
-            routine.Finish();
-            coroutines.Remove(routine);
-        }
-
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var coroutine in coroutines.ToArray())
-                if (coroutine.owner == owner && coroutine.root == routine) StopCoroutine(owner, coroutine);
-        }
-
-        internal static void StopAllCoroutines(MonoBehaviour owner)
-        {
-            foreach (var coroutine in coroutines.ToArray())
-                if (coroutine.owner == owner) StopCoroutine(owner, coroutine);
-        }
-
-        private static void StepCoroutines(bool endOfFrame)
-        {
-            foreach (var coroutine in coroutines.ToArray())
-            {
-                if (coroutine.done || coroutine.owner.destroyed) continue;
-                if (coroutine.Ready(endOfFrame)) coroutine.Step();
-            }
-            coroutines.RemoveAll(c => c.done || c.owner.destroyed);
         }
     }
 }

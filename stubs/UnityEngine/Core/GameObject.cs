@@ -14,10 +14,6 @@ namespace UnityEngine
         internal Transform transformComponent;
         private bool _activeSelf = true;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, Type.EmptyTypes)
         {
         }
@@ -94,25 +90,12 @@ namespace UnityEngine
             return default;
         }
 
-        public Component GetComponent(Type type)
-        {
-            foreach (var component in components)
-                if (type.IsInstanceOfType(component)) return component;
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             var result = new List<T>();
             foreach (var component in components)
                 if (component is T found) result.Add(found);
             return result.ToArray();
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            var all = GetComponentsInChildren<T>(includeInactive);
-            return all.Length > 0 ? all[0] : default;
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -141,8 +124,5 @@ namespace UnityEngine
             }
             return default;
         }
-
-        // Only the instantiate code sets the state directly, before the clone comes alive.
-        internal void SetActiveSelfQuietly(bool value) => _activeSelf = value;
     }
 }

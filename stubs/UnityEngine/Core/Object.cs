@@ -1,14 +1,10 @@
 // Stand-in for Unity's engine (UnityEngine.Object), written from this game's calls.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
     /// <summary>
     /// Base of everything the engine owns. A destroyed object compares equal to null, as in the
-    /// engine; Destroy takes effect at the end of the frame, DestroyImmediate at once.
+    /// engine; DestroyImmediate takes effect at once.
     /// </summary>
     public class Object
     {
@@ -52,12 +48,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
         {
             return (T)EngineLoop.Clone(original, parent, instantiateInWorldSpace);
-        }
-
-        public static void Destroy(Object obj)
-        {
-            if (obj == null) return;
-            EngineLoop.pendingDestroy.Add(obj);
         }
 
         public static void DestroyImmediate(Object obj)

@@ -6,30 +6,21 @@ namespace UnityEngine
     {
         public static float deltaTime { get; private set; }
 
-        public static float unscaledDeltaTime { get; private set; }
-
         public static float time { get; private set; }
 
-        public static float unscaledTime { get; private set; }
-
         public static int frameCount { get; private set; }
-
-        public static float timeScale { get; set; } = 1f;
 
         internal static void BeginFrame(float frameDeltaTime)
         {
             frameCount++;
-            unscaledDeltaTime = frameDeltaTime;
-            deltaTime = frameDeltaTime * timeScale;
-            unscaledTime += frameDeltaTime;
+            deltaTime = frameDeltaTime;
             time += deltaTime;
         }
 
         internal static void Reset()
         {
-            deltaTime = unscaledDeltaTime = time = unscaledTime = 0f;
+            deltaTime = time = 0f;
             frameCount = 0;
-            timeScale = 1f;
         }
     }
 }

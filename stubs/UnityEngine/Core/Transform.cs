@@ -89,24 +89,16 @@ namespace UnityEngine
 
         public Vector3 localEulerAngles
         {
-            get => _localRotation.eulerAngles;
             set => _localRotation = Quaternion.Euler(value);
         }
 
         public Vector3 eulerAngles
         {
-            get => rotation.eulerAngles;
             set
             {
                 var parentRotation = _parent != null ? _parent.rotation : Quaternion.identity;
                 _localRotation = Inverse(parentRotation) * Quaternion.Euler(value);
             }
-        }
-
-        internal Quaternion localRotation
-        {
-            get => _localRotation;
-            set => _localRotation = value;
         }
 
         internal Quaternion rotation => _parent != null ? _parent.rotation * _localRotation : _localRotation;

@@ -49,13 +49,6 @@ namespace UnityEngine
             return value > max ? max : value;
         }
 
-        public static int Clamp(int value, int min, int max)
-        {
-            if (value < min)
-                return min;
-            return value > max ? max : value;
-        }
-
         internal static float Clamp01(float value) => Clamp(value, 0f, 1f);
 
         /// <summary>t is clamped to 0..1, so the result never leaves a..b.</summary>

@@ -8,7 +8,7 @@ namespace UnityEngine
     /// world axes), as the engine does.
     /// </summary>
     [Serializable]
-    public struct Quaternion : IEquatable<Quaternion>
+    public struct Quaternion
     {
         public float x;
         public float y;
@@ -40,42 +40,6 @@ namespace UnityEngine
             return new Quaternion(ax * s, ay * s, az * s, (float)Math.Cos(half));
         }
 
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                // Inverse of Euler: R = Ry * Rx * Rz.
-                var m12 = 2f * (y * z - w * x);
-                var m02 = 2f * (x * z + w * y);
-                var m22 = 1f - 2f * (x * x + y * y);
-                var cosX = (float)Math.Sqrt(m02 * m02 + m22 * m22);
-                var ex = (float)Math.Atan2(-m12, cosX);
-                float ey, ez;
-                if (cosX > 1E-04f)
-                {
-                    var m10 = 2f * (x * y + w * z);
-                    var m11 = 1f - 2f * (x * x + z * z);
-                    ey = (float)Math.Atan2(m02, m22);
-                    ez = (float)Math.Atan2(m10, m11);
-                }
-                else
-                {
-                    // Looking straight up or down: y and z turn about the same axis, so z is 0.
-                    var m00 = 1f - 2f * (y * y + z * z);
-                    var m20 = 2f * (x * z - w * y);
-                    ey = (float)Math.Atan2(-m20, m00);
-                    ez = 0f;
-                }
-                return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
-            }
-        }
-
-        private static float Wrap(float degrees)
-        {
-            degrees %= 360f;
-            return degrees < 0f ? degrees + 360f : degrees;
-        }
-
         public static Quaternion operator *(Quaternion a, Quaternion b)
         {
             return new Quaternion(
@@ -96,11 +60,5 @@ namespace UnityEngine
                 v.y + q.w * ty + (q.z * tx - q.x * tz),
                 v.z + q.w * tz + (q.x * ty - q.y * tx));
         }
-
-        public bool Equals(Quaternion other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
-        public override bool Equals(object obj) => obj is Quaternion other && Equals(other);
-        public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
-
-        public override string ToString() => string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
     }
 }
