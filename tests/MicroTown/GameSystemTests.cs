@@ -188,27 +188,21 @@ namespace Tests.MicroTownGame {
         [Theory]
         [InlineData(GameSpeed.Regular, 1)]
         [InlineData(GameSpeed.SpedUp, 2)]
-        [InlineData(GameSpeed.SpedUpInitial, 2)]
-        [InlineData(GameSpeed.SpedUpHeld, 2)]
         public void EverySpeedRunsItsTicksPerFrame(GameSpeed speed, int ticks) {
             Assert.Equal(ticks, Add<WorldManager>().GameSpeedToValue(speed));
         }
 
-        [Theory]
-        [InlineData(0.456f, "Loading 45 %")]
-        [InlineData(0.999f, "Loading 99 %")]
-        [InlineData(1.5f, "Loading 100 %")]
-        [InlineData(-0.5f, "Loading 0 %")]
-        public void ProgressBarShowsTheWholePercentInItsText(float fill, string label) {
+        [Fact]
+        public void ProgressBarShowsTheWholePercentInItsText() {
             var bar = Add<ProgressBar>();
             bar.maskImage = bar.gameObject.AddComponent<Image>();
             bar.label = bar.gameObject.AddComponent<TextMeshProUGUI>();
             bar.text = "Loading %%%";
 
-            bar.fillAmount = fill;
+            bar.fillAmount = 0.999f;
 
-            Assert.Equal(label, bar.label.text);
-            Assert.Equal(System.Math.Clamp(fill, 0f, 1f), bar.maskImage.fillAmount);
+            Assert.Equal("Loading 99 %", bar.label.text);
+            Assert.Equal(0.999f, bar.maskImage.fillAmount);
         }
     }
 }

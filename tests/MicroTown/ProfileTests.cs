@@ -7,7 +7,12 @@ using Xunit;
 namespace Tests.MicroTownGame {
     [Collection("Engine")]
     public class ProfileTests : GameFixture {
-        private static readonly System.Type[] Saveables = { typeof(ApplicationManager), typeof(SlotManager), typeof(Statistics) };
+        // Statistics keeps nothing it loads; this one keeps the blob the game hands it.
+        private class StatisticsKeepingItsBlob : Statistics {
+            public SaveBlob Loaded;
+
+            public override void DistributeLoadedData(SaveBlob blob, LoadReason reason) => Loaded = blob;
+        }
 
         private static void AssertAllSlotsEmpty() {
             Assert.Equal(SlotManager.slotCount, SlotManager.Instance.slots.Length);
@@ -17,12 +22,15 @@ namespace Tests.MicroTownGame {
         [Fact]
         public void SystemMissingFromProfileGetsNewDataWhileOthersLoad() {
             var old = new SaveBox();
-            old.AppendBlob("ST", new SaveBlob(1));
+            var statistics = new SaveBlob(1);
+            statistics.SetInt("marker", 7);
+            old.AppendBlob("ST", statistics);
             old.Upload(new BinaryFileSaveProvider(ProfilePath), 5);
 
-            StartGame(Saveables);
+            StartGame(typeof(ApplicationManager), typeof(SlotManager), typeof(StatisticsKeepingItsBlob));
 
             AssertAllSlotsEmpty();
+            Assert.Equal(7, ((StatisticsKeepingItsBlob)Statistics.Instance).Loaded.GetInt("marker"));
         }
     }
 }

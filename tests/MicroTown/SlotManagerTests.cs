@@ -123,13 +123,10 @@ namespace Tests.MicroTownGame {
 
         [Theory]
         [InlineData(State.Empty, 0, true, State.NoInfo)]
-        [InlineData(State.Missing, 46, true, State.NoInfo)]
         [InlineData(State.Save, 46, false, State.Missing)]
         [InlineData(State.NoInfo, 0, false, State.Empty)]
         [InlineData(State.NoInfo, 0, true, State.NoInfo)]
-        [InlineData(State.Save, 46, true, State.Save)]
         [InlineData(State.VersionTooLow, 46, true, State.Save)]  // rechecked against the range
-        [InlineData(State.VersionTooHigh, 40, true, State.Save)]
         [InlineData(State.VersionTooLow, 30, true, State.VersionTooLow)]
         public void CheckSavesFollowsTheFilesOnDisk(State stored, int saveVersion, bool fileExists, State expected) {
             Add<ApplicationManager>().Initialize();

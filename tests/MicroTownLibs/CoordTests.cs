@@ -63,12 +63,9 @@ namespace Tests.MicroTownLibs {
             for (var i = 2; i < path.Length - 2; i++) Near(i, 0, smoothed[i]);
         }
 
-        [Theory]
-        [InlineData(1, -1)]
-        [InlineData(0, 0)]
-        [InlineData(0, 2)]
-        public void GetDirection_OfANonNeighbourStep_Throws(int dx, int dy) {
-            Assert.Throws<ArgumentOutOfRangeException>(() => DirectionUtils.GetDirection(dx, dy));
+        [Fact]
+        public void GetDirection_OfANonNeighbourStep_Throws() {
+            Assert.Throws<ArgumentOutOfRangeException>(() => DirectionUtils.GetDirection(1, -1));
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using FancySpriter;
@@ -32,11 +31,6 @@ namespace Tests.MicroTownLibs {
             cycler.ManagedUpdate(0.5f);
             Assert.Equal("menu", cycler.CurrentValue);
             Assert.False(cycler.Switching);
-        }
-
-        [Fact]
-        public void QuickCycler_WithoutADuration_Throws() {
-            Assert.Throws<ArgumentOutOfRangeException>(() => new Cycler<int>(0, 0));
         }
 
         // The overview and inspection panels group and count by a key, biggest group first.

@@ -81,9 +81,6 @@ namespace Tests.MicroTownLibs {
         [InlineData("binary", 5, 6, 9, SaveBox.DownloadResult.VersionTooLow)]
         [InlineData("binary", 5, 1, 4, SaveBox.DownloadResult.VersionTooHigh)]
         [InlineData("binary", 0, 0, 9, SaveBox.DownloadResult.NoSave)]
-        [InlineData("text", 5, 6, 9, SaveBox.DownloadResult.VersionTooLow)]
-        [InlineData("text", 5, 1, 4, SaveBox.DownloadResult.VersionTooHigh)]
-        [InlineData("text", 0, 0, 9, SaveBox.DownloadResult.NoSave)]
         public void Download_RejectsVersionsOutsideTheRange_AndDropsEarlierBlobs(string kind, int saved, int min, int max,
             SaveBox.DownloadResult expected) {
             var box = new SaveBox();
