@@ -83,8 +83,10 @@ namespace MicroTownStart
                 Console.WriteLine("no profile written");
             else if (before == null || before != File.GetLastWriteTimeUtc(profile))
                 Console.WriteLine("profile written: " + profile);
-            else
+            else if (state != null)
                 Console.WriteLine("profile read: " + profile);
+            else
+                Console.WriteLine("profile not read: the game did not start");
             return 0;
         }
     }

@@ -72,6 +72,26 @@ namespace Tests.Start {
             Assert.Equal(12345, SlotManager.Instance.slots[0].Timestamp);
         }
 
+        [Fact]
+        public void Report_SaysProfileReadOnlyOnceTheGameStartedAndReadIt() {
+            Run();
+            var output = new StringWriter();
+            var stdout = Console.Out;
+            Console.SetOut(output);
+            try {
+                EngineLoop.Reset();
+                Program.Main(new[] { "3" });
+                EngineLoop.Reset();
+                Program.Main(new[] { "10" });
+            }
+            finally {
+                Console.SetOut(stdout);
+            }
+
+            var report = output.ToString().Split('\n').Where(l => l.StartsWith("profile")).ToArray();
+            Assert.Equal(new[] { "profile not read: the game did not start", "profile read: " + ProfilePath }, report.Select(l => l.TrimEnd()));
+        }
+
         [Theory]
         [InlineData(0)] // not a profile file at all
         [InlineData(3)] // older than the oldest profile version read
