@@ -6,8 +6,8 @@ using UnityEngine;
 namespace MicroTown
 {
     /// <summary>
-    /// Blinks the speed indicator whenever the world is not in the paused-unresponsive state, and
-    /// hides it while it is.
+    /// Blinks the speed indicator while the world runs at any speed other than Regular, and hides
+    /// it at Regular speed.
     /// </summary>
     public class TimingHudPanel : HudPanel
     {

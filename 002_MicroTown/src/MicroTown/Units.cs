@@ -97,8 +97,7 @@ namespace MicroTown
 
             unit.StateChanged -= OnUnitStateChanged;
 
-            // redeploying is false because the collection drives the teardown here, not the unit
-            // itself.
+            // redeploying is false because the unit is removed for good, not redeployed.
             unit.Destroy(false);
         }
     }
