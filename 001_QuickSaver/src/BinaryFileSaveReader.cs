@@ -29,12 +29,35 @@ namespace QuickSaver
 			_fileStream.Close();
 		}
 
-		public override int ReadIntValue() => _streamReader.ReadInt32();
-		public override long ReadLongValue() => _streamReader.ReadInt64();
-		public override byte ReadByteValue() => _streamReader.ReadByte();
-		public override bool ReadBoolValue() => _streamReader.ReadBoolean();
-		public override float ReadFloatValue() => _streamReader.ReadSingle();
-		public override double ReadDoubleValue() => _streamReader.ReadDouble();
+		public override int ReadIntValue()
+		{
+			return _streamReader.ReadInt32();
+		}
+
+		public override long ReadLongValue()
+		{
+			return _streamReader.ReadInt64();
+		}
+
+		public override byte ReadByteValue()
+		{
+			return _streamReader.ReadByte();
+		}
+
+		public override bool ReadBoolValue()
+		{
+			return _streamReader.ReadBoolean();
+		}
+
+		public override float ReadFloatValue()
+		{
+			return _streamReader.ReadSingle();
+		}
+
+		public override double ReadDoubleValue()
+		{
+			return _streamReader.ReadDouble();
+		}
 
 		/// <summary>
 		/// The flag written before each string tells whether it was null.

@@ -29,12 +29,35 @@ namespace QuickSaver
 			_fileStream.Close();
 		}
 
-		public override void WriteIntValue(int value) => _streamWriter.Write(value);
-		public override void WriteLongValue(long value) => _streamWriter.Write(value);
-		public override void WriteByteValue(byte value) => _streamWriter.Write(value);
-		public override void WriteFloatValue(float value) => _streamWriter.Write(value);
-		public override void WriteDoubleValue(double value) => _streamWriter.Write(value);
-		public override void WriteBoolValue(bool value) => _streamWriter.Write(value);
+		public override void WriteIntValue(int value)
+		{
+			_streamWriter.Write(value);
+		}
+
+		public override void WriteLongValue(long value)
+		{
+			_streamWriter.Write(value);
+		}
+
+		public override void WriteByteValue(byte value)
+		{
+			_streamWriter.Write(value);
+		}
+
+		public override void WriteFloatValue(float value)
+		{
+			_streamWriter.Write(value);
+		}
+
+		public override void WriteDoubleValue(double value)
+		{
+			_streamWriter.Write(value);
+		}
+
+		public override void WriteBoolValue(bool value)
+		{
+			_streamWriter.Write(value);
+		}
 
 		/// <summary>
 		/// BinaryWriter cannot write a null string, so a flag telling whether a string follows
