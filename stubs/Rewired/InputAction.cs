@@ -3,13 +3,6 @@ namespace Rewired
 {
     public class InputAction
     {
-        internal InputAction(int id, string descriptiveName, int categoryId)
-        {
-            this.id = id;
-            this.descriptiveName = descriptiveName;
-            this.categoryId = categoryId;
-        }
-
         public int id { get; }
 
         public string descriptiveName { get; }

@@ -12,7 +12,7 @@ namespace TMPro
 
         public string text { get; set; } = "";
         public TMP_FontAsset font { get; set; }
-        public float fontSize { get; set; } = 36f;
+        public float fontSize { get; } = 36f;
 
         /// <summary>
         /// The links tagged in the text, in order of appearance.

@@ -38,8 +38,6 @@ namespace UnityEngine
 
         public Transform transform => transformComponent;
 
-        public GameObject gameObject => this;
-
         public bool activeSelf => _activeSelf;
 
         public bool activeInHierarchy

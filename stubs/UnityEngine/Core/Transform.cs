@@ -15,11 +15,7 @@ namespace UnityEngine
         private Quaternion _localRotation = Quaternion.identity;
         private Vector3 _localScale = new Vector3(1f, 1f, 1f);
 
-        public Transform parent
-        {
-            get => _parent;
-            set => SetParent(value);
-        }
+        public Transform parent => _parent;
 
         public int childCount => children.Count;
 

@@ -50,7 +50,6 @@ namespace UnityEngine
 
             public float simulationSpeed
             {
-                get => _settings.simulationSpeed;
                 set => _settings.simulationSpeed = value;
             }
         }

@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public class Canvas : Behaviour
     {
-        public Camera worldCamera { get; set; }
+        public Camera worldCamera { get; }
 
         public Rect pixelRect => new Rect(0, 0, Screen.width, Screen.height);
     }
@@ -17,7 +17,7 @@ namespace UnityEngine.UI
     public class CanvasScaler : UIBehaviour
     {
         public float scaleFactor { get; set; } = 1f;
-        public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
+        public Vector2 referenceResolution { get; } = new Vector2(800, 600);
     }
 
     public class GraphicRaycaster : UIBehaviour

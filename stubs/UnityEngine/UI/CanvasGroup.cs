@@ -4,6 +4,6 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
-        public bool blocksRaycasts { get; set; } = true;
+        public bool blocksRaycasts { get; } = true;
     }
 }
