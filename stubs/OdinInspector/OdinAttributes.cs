@@ -1,4 +1,4 @@
-// Stand-in for Odin Inspector (Sirenix.OdinInspector): the inspector attributes this game puts on its fields, holding their arguments.
+// Stand-in for Odin Inspector (Sirenix.OdinInspector): the inspector attributes this game puts on its fields, holding only the arguments it names.
 using System;
 
 namespace Sirenix.OdinInspector
@@ -36,56 +36,36 @@ namespace Sirenix.OdinInspector
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = true)]
     public class EnableIfAttribute : Attribute
     {
-        public string Condition;
-        public object Value;
-
         public EnableIfAttribute(string condition)
         {
-            Condition = condition;
         }
 
         public EnableIfAttribute(string condition, object optionalValue)
         {
-            Condition = condition;
-            Value = optionalValue;
         }
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = true)]
     public class DisableIfAttribute : Attribute
     {
-        public string Condition;
-        public object Value;
-
         public DisableIfAttribute(string condition)
         {
-            Condition = condition;
         }
 
         public DisableIfAttribute(string condition, object optionalValue)
         {
-            Condition = condition;
-            Value = optionalValue;
         }
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = true)]
     public class HorizontalGroupAttribute : Attribute
     {
-        public string GroupId;
         public float Width;
-        public int MarginLeft;
-        public int MarginRight;
-        public float Order;
         public float LabelWidth;
 
         public HorizontalGroupAttribute(string group, float width = 0, int marginLeft = 0, int marginRight = 0, float order = 0)
         {
-            GroupId = group;
             Width = width;
-            MarginLeft = marginLeft;
-            MarginRight = marginRight;
-            Order = order;
         }
 
         public HorizontalGroupAttribute(float width = 0, int marginLeft = 0, int marginRight = 0, float order = 0)
@@ -97,33 +77,24 @@ namespace Sirenix.OdinInspector
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = true)]
     public class VerticalGroupAttribute : Attribute
     {
-        public string GroupId;
-
         public VerticalGroupAttribute(string groupId)
         {
-            GroupId = groupId;
         }
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = true)]
     public class LabelTextAttribute : Attribute
     {
-        public string Text;
-
         public LabelTextAttribute(string text)
         {
-            Text = text;
         }
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = true)]
     public class LabelWidthAttribute : Attribute
     {
-        public float Width;
-
         public LabelWidthAttribute(float width)
         {
-            Width = width;
         }
     }
 

@@ -5,16 +5,13 @@ namespace Steamworks
     {
         public delegate void DispatchDelegate(T param);
 
-        private readonly DispatchDelegate _func;
-
-        private Callback(DispatchDelegate func)
+        private Callback()
         {
-            this._func = func;
         }
 
         public static Callback<T> Create(DispatchDelegate func)
         {
-            return new Callback<T>(func);
+            return new Callback<T>();
         }
     }
 }

@@ -16,32 +16,20 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class RangeAttribute : Attribute
     {
-        public readonly float min;
-        public readonly float max;
-
         public RangeAttribute(float min, float max)
         {
-            this.min = min;
-            this.max = max;
         }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class TextAreaAttribute : Attribute
     {
-        public readonly int minLines;
-        public readonly int maxLines;
-
         public TextAreaAttribute()
         {
-            minLines = 3;
-            maxLines = 3;
         }
 
         public TextAreaAttribute(int minLines, int maxLines)
         {
-            this.minLines = minLines;
-            this.maxLines = maxLines;
         }
     }
 

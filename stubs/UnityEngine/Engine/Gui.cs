@@ -49,18 +49,6 @@ namespace UnityEngine
     {
         public RectOffset(int left, int right, int top, int bottom)
         {
-            this.left = left;
-            this.right = right;
-            this.top = top;
-            this.bottom = bottom;
         }
-
-        public int left { get; }
-
-        public int right { get; }
-
-        public int top { get; }
-
-        public int bottom { get; }
     }
 }

@@ -4,16 +4,15 @@ using System.Reflection;
 namespace UnityEngine
 {
     /// <summary>
-    /// Holds its settings and draws no particles. With no particles alive, Stop ends a playing
-    /// system at once and sends OnParticleSystemStopped to the scripts on its GameObject.
+    /// Draws no particles. With no particles alive, Stop ends a playing system at once and sends
+    /// OnParticleSystemStopped to the scripts on its GameObject.
     /// </summary>
     public class ParticleSystem : Component
     {
-        private readonly MainModule _main = new MainModule(new Settings());
         private readonly EmissionModule _emission = new EmissionModule(new Burst[0]);
         private bool _playing;
 
-        public MainModule main => _main;
+        public MainModule main => new MainModule();
 
         public EmissionModule emission => _emission;
 
@@ -38,19 +37,12 @@ namespace UnityEngine
         {
         }
 
-        /// <summary>The system's main settings; the struct is a handle onto the system's own values.</summary>
+        /// <summary>The system's main settings; with no particle simulated, a set value is dropped.</summary>
         public struct MainModule
         {
-            private readonly Settings _settings;
-
-            internal MainModule(Settings settings)
-            {
-                _settings = settings;
-            }
-
             public float simulationSpeed
             {
-                set => _settings.simulationSpeed = value;
+                set { }
             }
         }
 
@@ -69,11 +61,6 @@ namespace UnityEngine
         public struct Burst
         {
             public short maxCount { get; }
-        }
-
-        internal sealed class Settings
-        {
-            public float simulationSpeed = 1f;
         }
     }
 

@@ -15,13 +15,7 @@ namespace UnityEngine
     {
         public Ray(Vector3 origin, Vector3 direction)
         {
-            this.origin = origin;
-            this.direction = direction;
         }
-
-        public Vector3 origin { get; }
-
-        public Vector3 direction { get; }
     }
 
     public struct RaycastHit

@@ -39,7 +39,6 @@ namespace UnityEngine.UI
         {
             return new TextGenerationSettings
             {
-                font = font,
                 fontSize = fontSize,
                 generationExtents = extents,
                 scaleFactor = 1f

@@ -22,7 +22,6 @@ namespace UnityEngine
 
     public struct TextGenerationSettings
     {
-        public Font font;
         public int fontSize;
         /// <summary>Width to wrap at in x; 0 wraps nothing.</summary>
         public Vector2 generationExtents;
