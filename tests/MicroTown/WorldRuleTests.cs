@@ -81,6 +81,22 @@ namespace Tests.MicroTownGame {
             Assert.DoesNotContain(bow, world.Items.Entities);
         }
 
+        [Fact]
+        public void AnInputGetsASecondDeliveryWhileTheFirstIsUnderWay() {
+            var world = NewWorld();
+            var barracksDefinition = NewBuilding(BuildingDefinition.Designation.Barracks);
+            barracksDefinition.inputItems.Add(new BuildingDefinition.InputEntry { item = Bow });
+            var barracks = world.Buildings.AddBuilding(barracksDefinition, new Coord(2, 2), BaseBuilding.State.Ready);
+            world.Items.AddItem(Bow, new Coord(6, 6));
+            world.Units.AddUnit(Villager, new Coord(5, 5));
+            var deliveries = barracks.DeliveryTasks[0];
+
+            RunUntil(world, () => deliveries[0] is ActiveTaskSetup);
+            world.ManagedUpdate(0.1f);
+
+            Assert.IsType<QueuedTaskSetup>(deliveries[1]);
+        }
+
         // The codex only needs its icons to turn tags into text.
         private static void StartCodex() {
             var icon = new Sprite();
@@ -244,6 +260,23 @@ namespace Tests.MicroTownGame {
 
             Assert.Equal(2, world.TutorialManager.ActiveSteps.Count);
             Assert.Equal(first.offset, panel.tutorialArrow.movableContainer.anchoredPosition);
+        }
+
+        [Fact]
+        public void TheObjectivesTooltipNamesWithoutTheLinksThatOtherTextKeeps() {
+            var objective = Definitions.objectiveDefinitions.definitions[0];
+            objective.description = "Build a [R=DirtRoad].";
+            DirtRoad.displayName = "dirt road";
+            StartInWorldManager(NewWorld());
+            StartCodex();
+            var panel = Add<ObjectiveHudPanel>();
+            panel.tooltipProvider = panel.gameObject.AddComponent<CallbackTooltipProvider>();
+
+            panel.Initialized();
+
+            Assert.DoesNotContain("<link=", panel.tooltipProvider.Description);
+            Assert.Contains("dirt road", panel.tooltipProvider.Description);
+            Assert.Contains("<link=", CodexManager.Instance.GetFormattedText(objective.description));
         }
 
         [Fact]

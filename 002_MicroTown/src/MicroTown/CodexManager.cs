@@ -135,9 +135,9 @@ namespace MicroTown
             return GetFormattedText(techDefinition.displayDescription, null, null, null, null);
         }
 
-        public string GetFormattedText(string rawText, bool allowMultipleIcons = false)
+        public string GetFormattedText(string rawText, bool allowMultipleIcons = false, bool linksEnabled = true)
         {
-            return GetFormattedText(rawText, null, null, null, null, allowMultipleIcons);
+            return GetFormattedText(rawText, null, null, null, null, allowMultipleIcons, linksEnabled);
         }
 
         /// <summary>
@@ -145,7 +145,7 @@ namespace MicroTown
         /// shortcuts, then value and concept tags. Each loop takes the first remaining tag and puts
         /// markup in its place, so the text shrinks until no tag of that kind is left.
         /// </summary>
-        private string GetFormattedText(string text, ItemDefinition itemDefinition, BuildingDefinition buildingDefinition, TileDefinition tileDefinition, RoadDefinition roadDefinition, bool allowMultipleIcons = false)
+        private string GetFormattedText(string text, ItemDefinition itemDefinition, BuildingDefinition buildingDefinition, TileDefinition tileDefinition, RoadDefinition roadDefinition, bool allowMultipleIcons = false, bool linksEnabled = true)
         {
             // Icon tracking
             var seenItems = new List<ItemDefinition>();
@@ -178,7 +178,7 @@ namespace MicroTown
                     seenItems.Add(item);
                 }
 
-                text = Embed(text, open, close, "Item:" + item.designation, plural ? item.displayNamePlural : item.displayName, textFormattingOptions.itemTextColor, isSeen, iconOnly, textOnly, item.sprite.name);
+                text = Embed(text, open, close, linksEnabled ? "Item:" + item.designation : null, plural ? item.displayNamePlural : item.displayName, textFormattingOptions.itemTextColor, isSeen, iconOnly, textOnly, item.sprite.name);
             }
 
             var seenBuildings = new List<BuildingDefinition>();
@@ -202,7 +202,7 @@ namespace MicroTown
 
                 // Buildings always pass seen as true and no sprite name, so they never get an
                 // icon. An icon-only building tag comes out as a sprite with an empty name.
-                text = Embed(text, open, close, "Building:" + building.designation, plural ? building.displayNamePlural : building.displayName, textFormattingOptions.buildingTextColor, true, iconOnly, textOnly, null);
+                text = Embed(text, open, close, linksEnabled ? "Building:" + building.designation : null, plural ? building.displayNamePlural : building.displayName, textFormattingOptions.buildingTextColor, true, iconOnly, textOnly, null);
             }
 
             var seenUnits = new List<UnitDefinition>();
@@ -224,7 +224,7 @@ namespace MicroTown
                     seenUnits.Add(unit);
                 }
 
-                text = Embed(text, open, close, "Unit:" + unit.designation, plural ? unit.displayNamePlural : unit.displayName, textFormattingOptions.unitTextColor, true, iconOnly, textOnly, null);
+                text = Embed(text, open, close, linksEnabled ? "Unit:" + unit.designation : null, plural ? unit.displayNamePlural : unit.displayName, textFormattingOptions.unitTextColor, true, iconOnly, textOnly, null);
             }
 
             var seenTechs = new List<TechDefinition>();
@@ -246,7 +246,7 @@ namespace MicroTown
                     seenTechs.Add(tech);
                 }
 
-                text = Embed(text, open, close, "Tech:" + tech.designation, tech.displayName, textFormattingOptions.techTextColor, true, iconOnly, textOnly, null);
+                text = Embed(text, open, close, linksEnabled ? "Tech:" + tech.designation : null, tech.displayName, textFormattingOptions.techTextColor, true, iconOnly, textOnly, null);
             }
 
             var seenRoads = new List<RoadDefinition>();
@@ -269,7 +269,7 @@ namespace MicroTown
                 }
 
                 // Roads use the building colour, as there is no colour of their own.
-                text = Embed(text, open, close, "Road:" + road.designation, plural ? road.displayNamePlural : road.displayName, textFormattingOptions.buildingTextColor, true, iconOnly, textOnly, null);
+                text = Embed(text, open, close, linksEnabled ? "Road:" + road.designation : null, plural ? road.displayNamePlural : road.displayName, textFormattingOptions.buildingTextColor, true, iconOnly, textOnly, null);
             }
 
             var seenProps = new List<PropDefinition>();
@@ -291,7 +291,7 @@ namespace MicroTown
                     seenProps.Add(prop);
                 }
 
-                text = Embed(text, open, close, "Prop:" + prop.designation, plural ? prop.displayNamePlural : prop.displayName, textFormattingOptions.propTextColor, true, iconOnly, textOnly, null);
+                text = Embed(text, open, close, linksEnabled ? "Prop:" + prop.designation : null, plural ? prop.displayNamePlural : prop.displayName, textFormattingOptions.propTextColor, true, iconOnly, textOnly, null);
             }
 
             var seenTiles = new List<TileDefinition>();
@@ -315,7 +315,7 @@ namespace MicroTown
                 }
 
                 // The icon is the tile's first sprite, so every tile needs at least one sprite.
-                text = Embed(text, open, close, "Tile:" + tile.designation, tile.displayName, textFormattingOptions.tileTextColor, isSeen, iconOnly, textOnly, tile.sprites[0].name);
+                text = Embed(text, open, close, linksEnabled ? "Tile:" + tile.designation : null, tile.displayName, textFormattingOptions.tileTextColor, isSeen, iconOnly, textOnly, tile.sprites[0].name);
             }
 
             while(true)

@@ -710,15 +710,13 @@ namespace MicroTown
 									taskSet = true;
 									break;
 								case ActiveTaskSetup activeTask:
-									taskSet = true;
 									break;
 								default:
 									throw new ArgumentOutOfRangeException();
 							}
 
-							// Delivery slots are scanned until the first one holding or getting a
-							// task. Each input type therefore has at most one outstanding delivery
-							// at a time, and at most one new request per update.
+							// Only a new or queued task stops the scan, not an active one. Several
+							// deliveries of one input can be under way, but only one waits in the queue.
 							if (taskSet) break;
 						}
 					}

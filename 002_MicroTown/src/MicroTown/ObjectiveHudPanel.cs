@@ -111,7 +111,7 @@ public class ObjectiveHudPanel : HudPanel
 
     private string TooltipDescriptionCallback()
     {
-        return CodexManager.Instance.GetFormattedText(WorldManager.Instance.World.ObjectiveManager.Objective.description);
+        return CodexManager.Instance.GetFormattedText(WorldManager.Instance.World.ObjectiveManager.Objective.description, linksEnabled: false);
     }
 }
 }

@@ -454,13 +454,14 @@ namespace MicroTown
                             description += Environment.NewLine + Environment.NewLine;
                         }
 
+                        // Zero or negative happiness gets no sign suffix on the icon tag.
+                        happinessSign = happinessProvider.currentHappiness > 0 ? "+" : "";
+
                         // Allocated providers share their happiness across the villagers they
                         // cover. potentialHappiness above maxHappiness means the population capped
                         // part of it.
                         if (happinessProvider.definition.happinessIsAllocated)
                         {
-                            // Zero or negative happiness gets no sign suffix on the icon tag.
-                            happinessSign = happinessProvider.currentHappiness > 0 ? "+" : "";
                             var availableBuildings = happinessProvider.buildings.Count(b => b.CurrentState == BaseBuilding.State.Ready);
                             var unavailableBuildings = happinessProvider.buildings.Count - availableBuildings;
                             description += $"{happinessProvider.currentHappiness} [C=happiness{happinessSign}] / {happinessProvider.maxHappiness} from [B={happinessProvider.definition.designation}] x {availableBuildings}{(unavailableBuildings > 0 ? $" (+{unavailableBuildings})" : "")}";
@@ -480,8 +481,6 @@ namespace MicroTown
                             {
                                 var availableBuildings = happinessProvider.buildings.Count(b => b.CurrentState == BaseBuilding.State.Ready);
                                 var unavailableBuildings = happinessProvider.buildings.Count - availableBuildings;
-                                // This branch keeps happinessSign as last set above, either by the
-                                // maximum or by an earlier allocated provider.
                                 description += $"{happinessProvider.currentHappiness} [C=happiness{happinessSign}] from [B={happinessProvider.definition.designation}]";
                                 description += $" x {availableBuildings}{(unavailableBuildings > 0 ? $" (+{unavailableBuildings})" : "")}";
                             }
