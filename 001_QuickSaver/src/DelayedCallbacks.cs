@@ -18,15 +18,8 @@ namespace QuickSaver
 		/// </summary>
 		readonly List<(MethodInfo method, bool hasVersionParameter, object instance, int priority)> _callbacks = new List<(MethodInfo method, bool hasVersionParameter, object instance, int priority)>();
 		/// <summary>
-		/// Both bounds start at zero, so the scanned range always includes zero even when every
-		/// priority is positive or negative.
-		/// </summary>
-		private int _lowestPriority;
-		private int _highestPriority;
-
-		/// <summary>
-		/// Walks every integer priority between the bounds and rescans the whole list each time;
-		/// with priorities -5 and 100 that is 106 passes over the list.
+		/// Walks each registered priority in ascending order and scans the list once per distinct
+		/// priority; with priorities -5 and 100 that is 2 passes over the list.
 		/// </summary>
 		public IEnumerator Send(int version)
 		{
@@ -34,7 +27,7 @@ namespace QuickSaver
 			var emptyParams = new object[0];
 			var versionParams = new [] { version as object };
 
-			for (int p = _lowestPriority; p <= _highestPriority; p++)
+			foreach (var p in _callbacks.Select(c => c.priority).Distinct().OrderBy(x => x).ToList())
 			{
 				foreach (var m in _callbacks)
 				{
@@ -63,10 +56,6 @@ namespace QuickSaver
 		{
 			var f = callback.GetParameters().Length != 0;
 			_callbacks.Add((callback, f, instance, priority));
-			// Widening the bounds here keeps Send from missing a priority outside the range seen
-			// so far.
-			_lowestPriority = Math.Min(priority, _lowestPriority);
-			_highestPriority = Math.Max(priority, _highestPriority);
 		}
 	}
 }
