@@ -164,7 +164,7 @@ namespace MicroTown
                             }
                             else
                             {
-                                _operationInputDisplays[operationInputRemaining].Display(false, false, null, operationCountDisplayed);
+                                _operationInputDisplays[operationInputRemaining].Display(false, current, null, operationCountDisplayed);
                             }
                             operationInputRemaining++;
                             break;
