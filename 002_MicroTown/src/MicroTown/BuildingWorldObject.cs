@@ -55,6 +55,10 @@ namespace MicroTown {
         effect.Clear();
       }
       _worldObjectExtras.Recycle();
+      if (_owner != null) {
+        _owner.SomethingChanged -= Refresh;
+        _owner.EffectBurstTriggered -= OnEffectBurst;
+      }
       _owner = null;
     }
 

@@ -31,6 +31,10 @@ namespace MicroTown {
 
     public void Recycled() {
       _effect.Clear();
+      if (_owner != null) {
+        _owner.SomethingChanged -= Refresh;
+        _owner.EffectBurstTriggered -= OnEffectBurst;
+      }
       _owner = null;
     }
 

@@ -54,6 +54,8 @@ namespace MicroTown
         /// </summary>
         public void Recycled()
         {
+            if (_owner != null)
+                _owner.SomethingChanged -= Refresh;
             _owner = null;
         }
 
@@ -76,7 +78,7 @@ namespace MicroTown
             PrepareDisplay();
             Refresh();
             
-            // The handler is attached on every Initialize. Nothing in this class detaches it.
+            // The handler is attached on every Initialize and detached in Recycled.
             _owner.SomethingChanged += Refresh;
         }
 

@@ -31,6 +31,8 @@ namespace MicroTown
 
         public void Recycled()
         {
+            if (_owner != null)
+                _owner.SomethingChanged -= Refresh;
             _owner = null;
         }
 
