@@ -108,6 +108,7 @@ namespace MicroTown {
       this.container.Show();
       _roadDefinition = roadDefinition;
       _buildingDefinition = null;
+      this.buttonSpriteSwapper.button.interactable = true;
       
       string tooltipCaption = CodexManager.Instance.GetFormattedText("[R=" + roadDefinition.designation + "]");
       string tooltipDescription = CodexManager.Instance.GetFormattedText(roadDefinition);
