@@ -79,6 +79,7 @@ namespace MicroTown
 				var inputActionID = this._selectedDisplay.InputAction.id;
 				var assignment = this.GetAssignment(inputValue.Value, inputActionID);
 				var controllerMap = this.GetMap(inputValue.Value.controllerType);
+				if (controllerMap == null) return;
 				// Conflicts are checked only within the map of the device that was pressed.
 				var inputActionCheck = this.GetConflictChecker(inputValue.Value, controllerMap, assignment, inputActionID);
 				var conflicts = controllerMap.ElementAssignmentConflicts(inputActionCheck);
@@ -152,6 +153,7 @@ namespace MicroTown
 		{
 			if (!this._activated)
 			{
+				if (this._selectedDisplay == null) return true;
 				// Clear removes the selected action's bindings on every device that has a map.
 				if (input == Panel.InputAction.Clear)
 				{
