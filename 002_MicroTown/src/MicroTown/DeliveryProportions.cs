@@ -46,8 +46,8 @@ namespace MicroTown
 			[SaveExternal] public BuildingDefinition building;
 			[Save] public int proportion;
 			/// <summary>
-			/// Accumulated share in the range 0 to 1; it grows on every choice and drops by one
-			/// when this portion is picked.
+			/// Accumulated share of at most 1; it grows on every choice and drops by one when this
+			/// portion is picked.
 			/// </summary>
 			[Save] public float demand;
 
@@ -155,13 +155,14 @@ namespace MicroTown
 				return targets.GetRandom().Item1;
 			}
 
+			var totalProportion = Math.Max(1, entry.portions.Where(p => targets.Any(buil => buil.Item1 == p.building)).Sum(p => p.proportion));
 			foreach (var otherPortion in entry.portions)
 			{
 				// increase by proportion capacity
 				var otherCapacity = targets.ExtractFirst(buil => buil.Item1 == otherPortion.building, buil => buil.Item2);
-				// Demand grows by proportion / portion count * capacity and is capped at 1. For
-				// example, 2 / 4 * 1 adds 0.5.
-				otherPortion.demand += (float) otherPortion.proportion / entry.portions.Count * otherCapacity;
+				// Demand grows by proportion / total proportion of the portions among the targets and
+				// is capped at 1. For example, 2 / 6 adds about 0.33.
+				otherPortion.demand += (float) otherPortion.proportion / totalProportion * Mathf.Min(otherCapacity, 1);
 				if (otherPortion.demand > 1)
 				{
 					otherPortion.demand = 1;
@@ -175,13 +176,9 @@ namespace MicroTown
 					.ExtractMax(por => por.demand)
 				;
 
-			// Picking a portion spends one unit of demand, floored at zero, so other portions
-			// catch up on later calls.
+			// Picking a portion spends one unit of demand, so other portions catch up on later
+			// calls.
 			porti.demand--;
-			if (porti.demand < 0)
-			{
-				porti.demand = 0;
-			}
 
 			return porti.building;
 		}
