@@ -78,7 +78,7 @@ namespace MicroTown
 					var parent = GetComponent<RectTransform>();
 					// Size runs to the far edge of the last element; with invertAutoSizeY the Y
 					// sum is negated so a downward layout gives a positive height.
-					parent.sizeDelta = position + new Vector2(last.sizeDelta.x, (last.sizeDelta.y - margin * 2) * (invertAutoSizeY ? -1 : 1));
+					parent.sizeDelta = position + new Vector2(last.sizeDelta.x, invertAutoSizeY ? -(last.sizeDelta.y + margin) : last.sizeDelta.y - margin * 2);
 					if (invertAutoSizeY)
 					{
 						parent.sizeDelta = new Vector2(parent.sizeDelta.x, -parent.sizeDelta.y);
