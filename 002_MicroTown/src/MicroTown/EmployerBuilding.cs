@@ -825,8 +825,7 @@ namespace MicroTown
 
 								BookItemStacksAsNeededForTask(task);
 								// The needed count drops when the request is made, not when the
-								// item arrives. A cancelled request adds it back, and an aborted
-								// one does not.
+								// item arrives. A cancelled or aborted request adds it back.
 								_neededMaterials[i]--;
 								taskSet = true;
 							}
@@ -1662,6 +1661,7 @@ namespace MicroTown
 							{
 								UnbookItemStacksAsNeededForTask(task);
 								_deliveryTasks[i][j] = new NoTaskSetup();
+								_neededMaterials[i]++;
 								return;
 							}
 						}

@@ -424,6 +424,7 @@ namespace MicroTown
 								UnbookItemStacksAsNeededForTask(task);
 								
 								_materialDeliveryTasks[item][stack] = new NoTaskSetup();
+								_neededMaterials[item]++;
 								return;
 							}
 						}
@@ -475,8 +476,8 @@ namespace MicroTown
 								UnbookItemStacksAsNeededForTask(task);
 								
 								_materialDeliveryTasks[item][stack] = new NoTaskSetup();
-								// Only cancelling a queued delivery gives the material back to the
-								// needed count. Finishing or aborting leaves that count as it is.
+								// Cancelling a queued delivery or aborting an active one gives the
+								// material back to the needed count. Finishing leaves it as it is.
 								_neededMaterials[item]++;
 								return;
 							}
