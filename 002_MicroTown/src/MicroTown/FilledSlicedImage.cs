@@ -27,7 +27,8 @@ namespace MicroTown
         private void SetFillDirection(FillDirection value)
         {
             _fillDirection = value;
-            // Reapplies the current amount; the direction itself is not passed to either image.
+            maskImage.fillOrigin = (int)(value == FillDirection.HorizontalLeft ? Image.OriginHorizontal.Right : Image.OriginHorizontal.Left);
+            // Reapplies the current amount after the direction is set on the mask.
             SetFillAmount(_fillAmount);
         }
 

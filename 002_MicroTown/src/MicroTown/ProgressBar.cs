@@ -26,6 +26,11 @@ namespace MicroTown
         private void SetFillDirection(FillDirection value)
         {
             _fillDirection = value;
+            bool horizontal = value == FillDirection.HorizontalRight || value == FillDirection.HorizontalLeft;
+            maskImage.fillMethod = horizontal ? Image.FillMethod.Horizontal : Image.FillMethod.Vertical;
+            maskImage.fillOrigin = horizontal
+                ? (int)(value == FillDirection.HorizontalLeft ? Image.OriginHorizontal.Right : Image.OriginHorizontal.Left)
+                : (int)(value == FillDirection.VerticalDown ? Image.OriginVertical.Top : Image.OriginVertical.Bottom);
             SetFillAmount(_fillAmount);
         }
 

@@ -3,6 +3,10 @@ namespace UnityEngine.UI
 {
     public class Image : Graphic
     {
+        public enum FillMethod { Horizontal, Vertical }
+        public enum OriginHorizontal { Left, Right }
+        public enum OriginVertical { Bottom, Top }
+
         private float _fillAmount = 1f;
 
         public Sprite sprite { get; set; }
@@ -15,5 +19,12 @@ namespace UnityEngine.UI
             get => _fillAmount;
             set => _fillAmount = Mathf.Clamp01(value);
         }
+
+        public FillMethod fillMethod { get; set; }
+
+        /// <summary>
+        /// The side the fill starts from, as an OriginHorizontal or OriginVertical value.
+        /// </summary>
+        public int fillOrigin { get; set; }
     }
 }
