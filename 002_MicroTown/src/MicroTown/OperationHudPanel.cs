@@ -21,6 +21,7 @@ public class OperationHudPanel : HudPanel
     public OperationButton itemReportButton;
     
     private QuickPanel.Panel _currentPanel;
+    private int _pendingRequestedCloses;
 
     public override void Initialized()
     {
@@ -116,11 +117,14 @@ public class OperationHudPanel : HudPanel
     {
         ClearHighlight();
 
-        // The reference is kept after requesting closing; it is cleared when the panel reports
-        // closure through LargePanelManuallyClosed.
+        // The reference is cleared on requesting closing; the panel's later report of closure
+        // through LargePanelManuallyClosed is then ignored.
         if (_currentPanel != null)
         {
-            _currentPanel.RequestClosing();
+            QuickPanel.Panel closingPanel = _currentPanel;
+            _currentPanel = null;
+            _pendingRequestedCloses++;
+            closingPanel.RequestClosing();
         }
     }
 
@@ -130,6 +134,12 @@ public class OperationHudPanel : HudPanel
     /// </summary>
     public void LargePanelManuallyClosed()
     {
+        if (_pendingRequestedCloses > 0)
+        {
+            _pendingRequestedCloses--;
+            return;
+        }
+
         ClearHighlight();
         _currentPanel = null;
     }
