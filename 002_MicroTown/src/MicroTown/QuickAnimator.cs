@@ -76,7 +76,7 @@ namespace MicroTown
                 
                 // A loop rather than an if, so a large delta can cross several steps, firing each
                 // step's effect and sound in order.
-                while (AnimationTime < 0)
+                while (AnimationTime < 0 && (_currentEntry.loop || AnimationStep < _currentEntry.steps.Count - 1))
                 {
                     AnimationStep++;
                     if (AnimationStep >= _currentEntry.steps.Count)
