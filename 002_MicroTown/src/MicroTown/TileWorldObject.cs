@@ -65,6 +65,8 @@ namespace MicroTown
 
         public void Recycled()
         {
+            if (_owner != null)
+                _owner.SomethingChanged -= Refresh;
             _owner = null;
         }
 
