@@ -89,9 +89,12 @@ namespace MicroTown
         [NotNull, Pure, ItemNotNull]
         public List<Tile> GetTileAreaDesignated(TileCoord coord, params TileDefinition.Designation[] designations)
         {
-            // The start tile is always collected, even when null or of another designation.
+            // The start tile is always collected, even when of another designation; a coord with no
+            // tile gives an empty list.
             var tile = GetFirstAt(coord);
             var tiles = new List<Tile>();
+            if (tile == null)
+                return tiles;
             CollectAreaTilesByDesignation(tile, tiles, designations);
 
             return tiles;
@@ -139,9 +142,8 @@ namespace MicroTown
             {
                 for (var j = sourceTile.TileCoord.y - 1; j <= sourceTile.TileCoord.y + 1; j++)
                 {
-                    // This compares absolute coordinates, so the centre itself is revisited but
-                    // skipped by the contains check.
-                    if (i == 0 && j == 0)
+                    // The centre itself is skipped.
+                    if (i == sourceTile.TileCoord.x && j == sourceTile.TileCoord.y)
                         continue;
 
                     var newCoord = new TileCoord(i, j);
@@ -196,12 +198,14 @@ namespace MicroTown
                 [NotNull] Func<Tile, bool> fillableTileCheck)
             {
                 // Bounds may have grown since construction, so the visited grid is resized;
-                // same-sized grids are reused without clearing.
+                // same-sized grids are cleared and reused.
                 _width = _tiles.MaxX - _tiles.MinX + 1;
                 _height = _tiles.MaxY - _tiles.MinY + 1;
 
                 if (_width != _visited.GetLength(0) || _height != _visited.GetLength(1))
                     _visited = new bool[_width, _height];
+                else
+                    Array.Clear(_visited, 0, _visited.Length);
 
                 var result = new List<Tile>();
                 result.Add(startTile);
