@@ -107,10 +107,10 @@ namespace MicroTown
         private void RefreshArrow()
         {
             TutorialManager tm = WorldManager.Instance.World.TutorialManager;
-            // When the tutorial is not active the arrow is left as it was; Opening has already
-            // cleared it.
+            // When the tutorial is not active the arrow is cleared.
             if (tm.CurrentState != TutorialManager.State.Active)
             {
+                tutorialArrow.Clear();
                 return;
             }
 
