@@ -113,22 +113,22 @@ namespace MicroTown {
 				// The oldest backup is deleted first so that each Move has a free destination. The
 				// steps run 3←2, 2←1, then save→1, and reversing them would fail or lose files.
 				if (File.Exists(saveName)) {
-					if (File.Exists(GetBackupSaveFileName(3))) {
-						File.Delete(GetBackupSaveFileName(3));
+					if (File.Exists(GetBackupSaveFileName(slotIndex, 3))) {
+						File.Delete(GetBackupSaveFileName(slotIndex, 3));
 						yield return (false, 0);
 					}
 
-					if (File.Exists(GetBackupSaveFileName(2))) {
-						File.Move(GetBackupSaveFileName(2), GetBackupSaveFileName(3));
+					if (File.Exists(GetBackupSaveFileName(slotIndex, 2))) {
+						File.Move(GetBackupSaveFileName(slotIndex, 2), GetBackupSaveFileName(slotIndex, 3));
 						yield return (false, 0);
 					}
 
-					if (File.Exists(GetBackupSaveFileName(1))) {
-						File.Move(GetBackupSaveFileName(1), GetBackupSaveFileName(2));
+					if (File.Exists(GetBackupSaveFileName(slotIndex, 1))) {
+						File.Move(GetBackupSaveFileName(slotIndex, 1), GetBackupSaveFileName(slotIndex, 2));
 						yield return (false, 0);
 					}
 
-					File.Move(saveName, GetBackupSaveFileName(1));
+					File.Move(saveName, GetBackupSaveFileName(slotIndex, 1));
 					yield return (false, 0);
 				}
 			}
@@ -215,8 +215,8 @@ namespace MicroTown {
 		}
 
 		[Pure]
-		public static string GetBackupSaveFileName(int iteration) {
-			var slotName = $"Save.sav.bak{iteration}";
+		public static string GetBackupSaveFileName(int slotIndex, int iteration) {
+			var slotName = $"Save_{slotIndex}.sav.bak{iteration}";
 			return Path.Combine(ApplicationManager.Instance.GetSaveBasePath(), slotName);
 		}
 
