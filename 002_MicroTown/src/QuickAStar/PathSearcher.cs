@@ -172,6 +172,7 @@ namespace QuickAStar {
             if (CurrentRequest.FromX == CurrentRequest.ToX && CurrentRequest.FromY == CurrentRequest.ToY) {
                 // Even a trivial path uses one unit of the frame budget.
                 allowedNodesLeftThisFrame--;
+                _cellListIteration++;
                 LastRequest = CurrentRequest;
                 CurrentRequest = null;
                 LastRequest.SetResultingPath(1, new[] {LastRequest.ToX}, new[] {LastRequest.ToY}, this);
@@ -295,6 +296,7 @@ namespace QuickAStar {
             if (CurrentRequest != null) {
                 CurrentRequest.Cancelled();
                 CurrentRequest = null;
+                _cellListIteration++;
             }
 
             LastRequest = null;
