@@ -168,6 +168,8 @@ namespace QuickCoord {
 			if (magnitude >= minMagnitude) {
 				return this;
 			}
+			// A zero vector has no direction to scale along, so it stays as it is.
+			if (magnitude == 0) return this;
 			// (0.3, 0.4) with a minimum of 1 gives scale 2 and (0.6, 0.8).
 			float scale = minMagnitude/magnitude;
 			return new Coord(x*scale, y*scale);
