@@ -110,7 +110,7 @@ namespace QuickCoord {
 
 		[Pure]
 		public static bool operator <(TileCoord c1, TileCoord c2) {
-			return c1.Magnitude() < c2.Magnitude() || c1.x < c2.x;
+			return c1.Magnitude() < c2.Magnitude() || c1.Magnitude() == c2.Magnitude() && c1.x < c2.x;
 		}
 
 		[Pure]
