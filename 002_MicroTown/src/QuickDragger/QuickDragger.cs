@@ -130,7 +130,7 @@ namespace QuickDragger
                 // The target is read before the item is returned to its parent, then all highlight
                 // and blocking state is cleared. The drop is raised only on a different draggable
                 // that accepts the source.
-                var draggableUnderPointer = GetDraggableUnderPointer();
+                var draggableUnderPointer = GetDraggableUnderPointer(_currentDraggable);
                 if (_currentAccented != null) _currentAccented.Deaccent();
                 UnhilightDraggables();
                 UnblockInput();
