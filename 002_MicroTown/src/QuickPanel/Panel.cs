@@ -214,6 +214,11 @@ namespace QuickPanel
         void SwitchDesiredState(DesiredState newDesiredState)
         {
             _desiredState = newDesiredState;
+            if (DesiredStateMatchesState())
+            {
+                _desiredState = DesiredState.None;
+                return;
+            }
             ProcessDesiredState();
         }
 
