@@ -57,8 +57,8 @@ namespace QuickSizing
         // Registration
         public void Register(QuickSizer sizer)
         {
-            // Depth is read at registration; if the object is reparented later, Unregister
-            // computes a different key and the sizer stays listed under the old one.
+            // Depth is read at registration; if the object is reparented later, the sizer
+            // stays listed under the old depth until it is unregistered.
             int depth = GetDepth(sizer);
             if (_sizers.ContainsKey(depth))
             {
@@ -74,8 +74,10 @@ namespace QuickSizing
         {
             if (_quitting) return;
             
-            int depth = GetDepth(sizer);
-            _sizers[depth].Remove(sizer);
+            foreach (List<QuickSizer> list in _sizers.Values)
+            {
+                if (list.Remove(sizer)) break;
+            }
         }
         
         // Utils
