@@ -32,7 +32,8 @@ namespace QuickStyler
             // so switching presets leaves no stale effect.
             if (style.outline > 0)
             {
-                Outline outline = GetComponent<Outline>() ?? gameObject.AddComponent<Outline>();
+                Outline outline = GetComponent<Outline>();
+                if (outline == null) outline = gameObject.AddComponent<Outline>();
                 outline.effectColor = style.outlineColor;
                 // The y offset is negated, so an outline of 2 gives an effect distance of (2, -2).
                 outline.effectDistance = new Vector2(style.outline, -style.outline);
