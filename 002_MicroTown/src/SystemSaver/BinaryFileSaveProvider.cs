@@ -96,47 +96,50 @@ namespace SystemSaver
         {
             _fileStream = new FileStream(_fileName, FileMode.Open, FileAccess.Read);
             _streamReader = new BinaryReader(_fileStream, Encoding.ASCII);
-            _ints.Clear();
-            _longs.Clear();
-            _strings.Clear();
-            // If the first byte is not Start, no values are loaded and every Read returns its
-            // default.
-            var read = _streamReader.ReadByte() == (byte) ValueType.Start;
-            if (read) {
-                var cont = true;
-                do {
-                    var valueType = (ValueType) _streamReader.ReadByte();
-                    switch (valueType) {
-                        case ValueType.Int:
-                            var c1 = _streamReader.ReadString();
-                            var c2 = _streamReader.ReadInt32();
-                            // Add throws on a repeated combined key, so a file holding the same
-                            // key twice fails to load.
-                            _ints.Add(c1, c2);
-                            break;
-                        case ValueType.Long:
-                            var d1 = _streamReader.ReadString();
-                            var d2 = _streamReader.ReadInt64();
-                            _longs.Add(d1, d2);
-                            break;
-                        case ValueType.String:
-                            var s1 = _streamReader.ReadString();
-                            var s2 = _streamReader.ReadString();
-                            _strings.Add(s1, s2);
-                            break;
-                        case ValueType.End:
-                            cont = false;
-                            break;
-                        // Start inside the body, or an unknown type byte, stops loading with an
-                        // exception.
-                        case ValueType.Start:
-                        default:
-                            throw new ArgumentOutOfRangeException();
-                    }
-                } while (cont);
+            try {
+                _ints.Clear();
+                _longs.Clear();
+                _strings.Clear();
+                // If the first byte is not Start, no values are loaded and every Read returns its
+                // default.
+                var read = _streamReader.ReadByte() == (byte) ValueType.Start;
+                if (read) {
+                    var cont = true;
+                    do {
+                        var valueType = (ValueType) _streamReader.ReadByte();
+                        switch (valueType) {
+                            case ValueType.Int:
+                                var c1 = _streamReader.ReadString();
+                                var c2 = _streamReader.ReadInt32();
+                                // Add throws on a repeated combined key, so a file holding the same
+                                // key twice fails to load.
+                                _ints.Add(c1, c2);
+                                break;
+                            case ValueType.Long:
+                                var d1 = _streamReader.ReadString();
+                                var d2 = _streamReader.ReadInt64();
+                                _longs.Add(d1, d2);
+                                break;
+                            case ValueType.String:
+                                var s1 = _streamReader.ReadString();
+                                var s2 = _streamReader.ReadString();
+                                _strings.Add(s1, s2);
+                                break;
+                            case ValueType.End:
+                                cont = false;
+                                break;
+                            // Start inside the body, or an unknown type byte, stops loading with an
+                            // exception.
+                            case ValueType.Start:
+                            default:
+                                throw new ArgumentOutOfRangeException();
+                        }
+                    } while (cont);
+                }
+            } finally {
+                _streamReader.Close();
+                _fileStream.Close();
             }
-            _streamReader.Close();
-            _fileStream.Close();
         }
 
         [Pure]

@@ -101,46 +101,49 @@ namespace SystemSaver
         {
             _fileStream = new FileStream(_fileName, FileMode.Open, FileAccess.Read);
             _streamReader = new StreamReader(_fileStream, Encoding.ASCII);
-            _ints.Clear();
-            _longs.Clear();
-            _strings.Clear();
-            // StringToValueType throws on anything but the five names, so an empty file (ReadLine
-            // gives null) or an unknown first line throws rather than loading as empty.
-            var read = StringToValueType(_streamReader.ReadLine()) == ValueType.Start;
-            if (read) {
-                var cont = true;
-                do {
-                    // If END is missing, ReadLine returns null at end of stream and
-                    // StringToValueType throws.
-                    var valueType = StringToValueType(_streamReader.ReadLine());
-                    switch (valueType) {
-                        case ValueType.Int:
-                            var c1 = _streamReader.ReadLine();
-                            // int.Parse throws FormatException when the line is not a number.
-                            var c2 = int.Parse(_streamReader.ReadLine());
-                            _ints.Add(c1, c2);
-                            break;
-                        case ValueType.Long:
-                            var d1 = _streamReader.ReadLine();
-                            var d2 = long.Parse(_streamReader.ReadLine());
-                            _longs.Add(d1, d2);
-                            break;
-                        case ValueType.String:
-                            var s1 = _streamReader.ReadLine();
-                            var s2 = _streamReader.ReadLine();
-                            _strings.Add(s1, s2);
-                            break;
-                        case ValueType.End:
-                            cont = false;
-                            break;
-                        case ValueType.Start:
-                        default:
-                            throw new ArgumentOutOfRangeException();
-                    }
-                } while (cont);
+            try {
+                _ints.Clear();
+                _longs.Clear();
+                _strings.Clear();
+                // StringToValueType throws on anything but the five names, so an empty file (ReadLine
+                // gives null) or an unknown first line throws rather than loading as empty.
+                var read = StringToValueType(_streamReader.ReadLine()) == ValueType.Start;
+                if (read) {
+                    var cont = true;
+                    do {
+                        // If END is missing, ReadLine returns null at end of stream and
+                        // StringToValueType throws.
+                        var valueType = StringToValueType(_streamReader.ReadLine());
+                        switch (valueType) {
+                            case ValueType.Int:
+                                var c1 = _streamReader.ReadLine();
+                                // int.Parse throws FormatException when the line is not a number.
+                                var c2 = int.Parse(_streamReader.ReadLine());
+                                _ints.Add(c1, c2);
+                                break;
+                            case ValueType.Long:
+                                var d1 = _streamReader.ReadLine();
+                                var d2 = long.Parse(_streamReader.ReadLine());
+                                _longs.Add(d1, d2);
+                                break;
+                            case ValueType.String:
+                                var s1 = _streamReader.ReadLine();
+                                var s2 = _streamReader.ReadLine();
+                                _strings.Add(s1, s2);
+                                break;
+                            case ValueType.End:
+                                cont = false;
+                                break;
+                            case ValueType.Start:
+                            default:
+                                throw new ArgumentOutOfRangeException();
+                        }
+                    } while (cont);
+                }
+            } finally {
+                _streamReader.Close();
+                _fileStream.Close();
             }
-            _streamReader.Close();
-            _fileStream.Close();
         }
 
         [Pure]
