@@ -166,21 +166,25 @@ namespace Tests.MicroTownGame {
             Assert.Same(indicator.unhappySprite, indicator.iconImage.sprite);
         }
 
-        [Fact]
-        public void AUnitCarryingMaterialToARoadIsCountedAsACarrier() {
+        // One plank builds the road, and a house of the normal building cost.
+        private ItemDefinition PlankCosts() {
             var plank = NewItem(ItemDefinition.Designation.Plank);
             Definitions.itemDefinitions.definitions.Add(plank);
-            Definitions.constructionCosts = new ConstructionCosts {
-                materials = new List<ItemDefinition> { plank },
-                entries = new List<ConstructionCosts.CostEntry> {
-                    new ConstructionCosts.CostEntry {
-                        cost = ConstructionCosts.ConstructionCost.StoneRoad,
-                        constructAmounts = new List<int> { 1 }, deconstructAmounts = new List<int> { 0 }
-                    }
-                }
-            };
+            var entries = new List<ConstructionCosts.CostEntry>();
+            foreach (var cost in new[] { ConstructionCosts.ConstructionCost.StoneRoad, ConstructionCosts.ConstructionCost.NormalBuilding }) {
+                entries.Add(new ConstructionCosts.CostEntry {
+                    cost = cost, constructAmounts = new List<int> { 1 }, deconstructAmounts = new List<int> { 0 }
+                });
+            }
+            Definitions.constructionCosts = new ConstructionCosts { materials = new List<ItemDefinition> { plank }, entries = entries };
             DirtRoad.constructionCost = ConstructionCosts.ConstructionCost.StoneRoad;
             DirtRoad.Initialize();
+            return plank;
+        }
+
+        [Fact]
+        public void AUnitCarryingMaterialToARoadIsCountedAsACarrier() {
+            var plank = PlankCosts();
             var world = NewWorld();
             world.Roads.AddRoad(DirtRoad, new Coord(2, 2), BaseRoad.State.Constructing);
             world.Items.AddItem(plank, new Coord(6, 6));
@@ -190,6 +194,31 @@ namespace Tests.MicroTownGame {
             world.ManagedUpdate(0.1f);
 
             Assert.Equal((1, 0), (world.TaskManager.CarrierCount, world.TaskManager.OtherProfessionCount));
+        }
+
+        // A carrier stopped on the way leaves the material needed again, for a building and for a
+        // road alike.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AnAbortedMaterialDeliveryLeavesTheMaterialNeededAgain(bool road) {
+            var plank = PlankCosts();
+            var houseDefinition = NewBuilding(BuildingDefinition.Designation.House);
+            houseDefinition.constructionCost = ConstructionCosts.ConstructionCost.NormalBuilding;
+            houseDefinition.Initialize();
+            var world = NewWorld();
+            var site = road
+                ? world.Roads.AddRoad(DirtRoad, new Coord(2, 2), BaseRoad.State.Constructing).GetNeededConstructionMaterials
+                : (System.Func<List<(ItemDefinition, int, int, int, int)>>)world.Buildings
+                    .AddBuilding(houseDefinition, new Coord(2, 2), BaseBuilding.State.Constructing).GetNeededConstructionMaterials;
+            world.Items.AddItem(plank, new Coord(6, 6));
+            var carrier = world.Units.AddUnit(Villager, new Coord(5, 5));
+
+            RunUntil(world, () => carrier.HasTask);
+            Assert.Equal(0, site()[0].Item5);
+            world.TaskManager.AbortActiveTask(((ICommandForTask)carrier.Command).Task);
+
+            Assert.Equal(1, site()[0].Item5);
         }
 
         // The world manager takes a world only from a save, so the world goes through slot 0 as
