@@ -97,6 +97,29 @@ namespace Tests.MicroTownGame {
             Assert.IsType<QueuedTaskSetup>(deliveries[1]);
         }
 
+        // Shares of 2 and 4 send one delivery in three to the first building.
+        [Fact]
+        public void DeliveriesAreSplitByTheirShares() {
+            var house = NewBuilding(BuildingDefinition.Designation.House);
+            var barracks = NewBuilding(BuildingDefinition.Designation.Barracks);
+            var proportions = new DeliveryProportions(new DeliveryProportionSetup {
+                entries = new List<DeliveryProportionSetup.Entry> {
+                    new DeliveryProportionSetup.Entry {
+                        item = Bow, portions = new List<DeliveryProportionSetup.Portion> {
+                            new DeliveryProportionSetup.Portion { building = house, amount = 2 },
+                            new DeliveryProportionSetup.Portion { building = barracks, amount = 4 }
+                        }
+                    }
+                }
+            });
+            var targets = new List<(EntityDefinition, int)> { (house, 1), (barracks, 1) };
+
+            var chosen = Enumerable.Range(0, 6).Select(_ => proportions.Choose(Bow, targets)).ToList();
+
+            Assert.Equal(2, chosen.Count(c => c == house));
+            Assert.Equal(4, chosen.Count(c => c == barracks));
+        }
+
         // The codex only needs its icons to turn tags into text.
         private static void StartCodex() {
             var icon = new Sprite();
