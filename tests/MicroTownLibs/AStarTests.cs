@@ -76,6 +76,20 @@ namespace Tests.MicroTownLibs {
             Assert.Equal(new[] { 6, 9, 6 }, request.ResultingPathY);
         }
 
+        // A request that starts where it ends leaves no mark on the cells of the next search.
+        [Fact]
+        public void Search_AfterARequestThatStartsAtItsEnd_PassesThroughThatCell() {
+            var queuer = new PathSearchQueuer(_checker);
+            queuer.Prepare();
+            queuer.AddFindPathToQueue(6, 6, 6, 6, 0, _requester, 225, PathCleanupOption.None, 6, 6, 6, 6, false);
+            queuer.AddFindPathToQueue(0, 6, 12, 6, 0, _requester, 225, PathCleanupOption.None, 0, 6, 12, 6, false);
+            queuer.ManagedUpdate();
+            queuer.ManagedUpdate();
+
+            Assert.Equal(2, _requester.results.Count);
+            Assert.Equal(new[] { 0, 3, 6, 9, 12 }, _requester.results[1].Item1.ResultingPathX);
+        }
+
         [Fact]
         public void Search_ThroughAWall_ReportsFailure_AndNoLongerAwaits() {
             for (var y = 0; y < 5; y++) _checker.blockedTiles.Add((2, y));
