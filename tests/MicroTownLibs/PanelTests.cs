@@ -137,6 +137,20 @@ namespace Tests.MicroTownLibs {
             Assert.False(panel.gameObject.activeSelf);
         }
 
+        // A close asked of a panel that is already closed leaves it free to open again.
+        [Fact]
+        public void RequestClosing_OfAClosedPanel_LeavesItFreeToOpen() {
+            var panel = _manager.OpenPanel<TestPanel>();
+            Frames6();
+            _manager.ClosePanel<TestPanel>();
+            Frames6();
+            panel.RequestClosing();
+
+            Assert.Same(panel, _manager.OpenPanel<TestPanel>());
+            Frames6();
+            Assert.True(_manager.IsPanelOpen<TestPanel>());
+        }
+
         [Fact]
         public void OnlyTheTopModalPanelIsInteractable() {
             var panel = _manager.OpenPanel<TestPanel>();
