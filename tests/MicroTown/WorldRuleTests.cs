@@ -257,6 +257,22 @@ namespace Tests.MicroTownGame {
             return manager.World;
         }
 
+        // Each slot rotates its own backups, so saving one slot keeps the other's.
+        [Fact]
+        public void EachSlotKeepsItsOwnBackup() {
+            // Saving also marks the slot and writes the profile.
+            StartGame(typeof(ApplicationManager), typeof(SlotManager));
+            Add<Options>().Initialize();
+            StartInWorldManager(NewWorld());
+            foreach (var slot in new[] { 0, 0, 1, 1 }) {
+                foreach (var _ in WorldManager.Instance.SaveWorld(slot, true)) { }
+            }
+
+            Assert.NotEqual(WorldManager.GetBackupSaveFileName(0, 1), WorldManager.GetBackupSaveFileName(1, 1));
+            Assert.True(System.IO.File.Exists(WorldManager.GetBackupSaveFileName(0, 1)));
+            Assert.True(System.IO.File.Exists(WorldManager.GetBackupSaveFileName(1, 1)));
+        }
+
         // As PanelManager creates a panel and then opens it, with the default tweener.
         private static void Open(Panel panel) {
             panel.panelTweener = panel.gameObject.AddComponent<DefaultPanelTweener>();
