@@ -120,6 +120,21 @@ namespace Tests.MicroTownGame {
             Assert.Equal(4, chosen.Count(c => c == barracks));
         }
 
+        // A long frame plays a one-shot animation to its last step and no further.
+        [Fact]
+        public void AOneShotAnimationStopsOnItsLastStepAfterALongFrame() {
+            var steps = Enumerable.Range(0, 3).Select(_ => new AnimationStep { delay = 0.1f, effect = AnimationStep.EffectActuation.Burst }).ToList();
+            var entry = new AnimationEntry { name = "Felling", steps = steps, loop = false };
+            var animator = new QuickAnimator(new AnimationSetup { entries = new List<AnimationEntry> { entry } });
+            var bursts = 0;
+            animator.EffectTriggered += _ => bursts++;
+            animator.SwitchAnimation("Felling");
+
+            animator.ManagedUpdate(1f);
+
+            Assert.Equal((2, 2), (animator.AnimationStep, bursts));
+        }
+
         // The codex only needs its icons to turn tags into text.
         private static void StartCodex() {
             var icon = new Sprite();
