@@ -690,7 +690,7 @@ namespace MicroTown
 						{
 							// Each input stack holds up to 4 items, and booked slots count as
 							// taken. With 3 stocked and 1 booked, no new delivery is requested.
-							if (_inputItems[i].Count + _bookedInputSlots[i] >= 4) continue;
+							if (_inputItems[i].Count + _bookedInputSlots[i] >= ItemDefinition.maxStackSize) continue;
 							var taskSet = false;
 
 							switch (_deliveryTasks[i][j])
@@ -813,7 +813,7 @@ namespace MicroTown
 					var taskSet = false;
 					// Here only queued tasks stop the scan, not active ones. Several deliveries of
 					// one material can be in progress at once, but only one waits in the queue.
-					if (_inputItems[i].Count + _bookedInputSlots[i] < 4 && _neededMaterials[i] > 0)
+					if (_inputItems[i].Count + _bookedInputSlots[i] < ItemDefinition.maxStackSize && _neededMaterials[i] > 0)
 						switch (_deliveryTasks[i][j])
 						{
 							case NoTaskSetup noTask:
@@ -1032,7 +1032,7 @@ namespace MicroTown
 				{
 					// Foraging and chopping always store in output stack 0, so that stack must
 					// have room for 4 including bookings.
-					if (_outputItemStacks[0].Count + _bookedOutputStackSlots[0] >= 4) return null;
+					if (_outputItemStacks[0].Count + _bookedOutputStackSlots[0] >= ItemDefinition.maxStackSize) return null;
 
 					var closestProp = Owner.Props.GetClosestEntityInHexTileRange(Coord.ToTileCoord() + OperationOffset,
 						BuildingDefinition.operationMaxRange,
@@ -1094,7 +1094,7 @@ namespace MicroTown
 				}
 				case BuildingDefinition.WorkerOperation.Forage:
 				{
-					if (_outputItemStacks[0].Count + _bookedOutputStackSlots[0] >= 4) return null;
+					if (_outputItemStacks[0].Count + _bookedOutputStackSlots[0] >= ItemDefinition.maxStackSize) return null;
 
 					var closestTiles = Owner.Tiles.GetEntitiesInHexTileRange(Coord.ToTileCoord() + OperationOffset,
 						BuildingDefinition.operationMinRange, BuildingDefinition.operationMaxRange,
@@ -1175,7 +1175,7 @@ namespace MicroTown
 				{
 					var producedItemDefinition = GetProducedOutputItem(stepEntry);
 					var outputStackIndex = GetOutputItemStackIndex(producedItemDefinition);
-					if (_outputItemStacks[outputStackIndex].Count + _bookedOutputStackSlots[outputStackIndex] >= 4) return null;
+					if (_outputItemStacks[outputStackIndex].Count + _bookedOutputStackSlots[outputStackIndex] >= ItemDefinition.maxStackSize) return null;
 
 					var neededInputStackIndex = GetInputItemStackIndex(stepEntry.neededInputItem);
 					var neededItem = _inputItems[neededInputStackIndex].FirstOrDefault(ii => ii.CanProcess());
@@ -1193,7 +1193,7 @@ namespace MicroTown
 				{
 					var producedItemDefinition = GetProducedOutputItem(stepEntry);
 					var outputStackIndex = GetOutputItemStackIndex(producedItemDefinition);
-					if (_outputItemStacks[outputStackIndex].Count + _bookedOutputStackSlots[outputStackIndex] >= 4) return null;
+					if (_outputItemStacks[outputStackIndex].Count + _bookedOutputStackSlots[outputStackIndex] >= ItemDefinition.maxStackSize) return null;
 
 					return new ProduceItemTask(slot, GetProducedOutputItem(stepEntry), GetWorkDuration(stepEntry), stepEntry.itemDeliveryMethod);
 				}
@@ -1243,11 +1243,11 @@ namespace MicroTown
 				{
 					case BuildingDefinition.ItemDeliveryMethod.AsOutput:
 						var outputStackIndex = GetOutputItemStackIndex(auxiliaryTask.OutputItem);
-						if (_outputItemStacks[outputStackIndex].Count + _bookedOutputStackSlots[outputStackIndex] >= 4) return null;
+						if (_outputItemStacks[outputStackIndex].Count + _bookedOutputStackSlots[outputStackIndex] >= ItemDefinition.maxStackSize) return null;
 						break;
 					case BuildingDefinition.ItemDeliveryMethod.AsInput:
 						var inputStackIndex = GetInputItemStackIndex(auxiliaryTask.OutputItem);
-						if (_inputItems[inputStackIndex].Count + _bookedInputSlots[inputStackIndex] >= 4) return null;
+						if (_inputItems[inputStackIndex].Count + _bookedInputSlots[inputStackIndex] >= ItemDefinition.maxStackSize) return null;
 						break;
 					case BuildingDefinition.ItemDeliveryMethod.None:
 						// Let the code crash; more logically so there is an obvious breakage
@@ -1323,11 +1323,11 @@ namespace MicroTown
 				{
 					case BuildingDefinition.ItemDeliveryMethod.AsOutput:
 						var outputStackIndex = GetOutputItemStackIndex(auxiliaryTask.OutputItem);
-						if (_outputItemStacks[outputStackIndex].Count + _bookedOutputStackSlots[outputStackIndex] >= 4) return false;
+						if (_outputItemStacks[outputStackIndex].Count + _bookedOutputStackSlots[outputStackIndex] >= ItemDefinition.maxStackSize) return false;
 						break;
 					case BuildingDefinition.ItemDeliveryMethod.AsInput:
 						var inputStackIndex = GetInputItemStackIndex(auxiliaryTask.OutputItem);
-						if (_inputItems[inputStackIndex].Count + _bookedInputSlots[inputStackIndex] >= 4) return false;
+						if (_inputItems[inputStackIndex].Count + _bookedInputSlots[inputStackIndex] >= ItemDefinition.maxStackSize) return false;
 						break;
 					case BuildingDefinition.ItemDeliveryMethod.None:
 					// Let the code crash; more logically so there is an obvious breakage
@@ -2297,7 +2297,7 @@ namespace MicroTown
 						{
 							var constructionInputStackIndex = GetConstructionMaterialInputItemStackIndex(neededItemDefinition.Item1);
 
-							if (_inputItems[constructionInputStackIndex].Count + _bookedInputSlots[constructionInputStackIndex] >= 4) continue;
+							if (_inputItems[constructionInputStackIndex].Count + _bookedInputSlots[constructionInputStackIndex] >= ItemDefinition.maxStackSize) continue;
 							// A material with nothing left to need is skipped, so the stack does
 							// not fill past the construction amount.
 							if (_neededMaterials[constructionInputStackIndex] == 0) continue;
@@ -2327,7 +2327,7 @@ namespace MicroTown
 								{
 									var inputStackIndex = GetInputItemStackIndex(item.ItemDefinition);
 
-									if (_inputItems[inputStackIndex].Count + _bookedInputSlots[inputStackIndex] >= 4) continue;
+									if (_inputItems[inputStackIndex].Count + _bookedInputSlots[inputStackIndex] >= ItemDefinition.maxStackSize) continue;
 
 									var reserver = Owner.ItemReservationManager.GetReserver(item);
 									if (reserver == null || reserver.RelinquishItem())

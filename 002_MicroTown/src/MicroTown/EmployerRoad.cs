@@ -198,7 +198,7 @@ namespace MicroTown
 					// Stocked plus booked items per material are capped at 4, and nothing is
 					// requested once the needed count reaches zero. The needed count drops when a
 					// delivery is requested, not when it arrives.
-					if ((_materialItems[item].Count + _bookedMaterialSlots[item]) < 4
+					if ((_materialItems[item].Count + _bookedMaterialSlots[item]) < ItemDefinition.maxStackSize
 					 && _neededMaterials[item] > 0)
 					{
 						switch (_materialDeliveryTasks[item][stack])
@@ -834,7 +834,7 @@ namespace MicroTown
 						int stack = GetMaterialItemStackIndex(material.Item1);
 						// The same cap of 4 and the same needed check as for delivery requests
 						// apply here.
-						if (_materialItems[stack].Count + _bookedMaterialSlots[stack] >= 4 ||
+						if (_materialItems[stack].Count + _bookedMaterialSlots[stack] >= ItemDefinition.maxStackSize ||
 						    _neededMaterials[stack] == 0)
 							continue;
 

@@ -59,7 +59,7 @@ namespace MicroTown {
               togglableContainer.gameObject.SetActive(true);
               // Stack sizes of 4 and above share the fourth sprite, so stackSprites needs 4
               // entries. A stack size of 0 would give index -1.
-              var index = Mathf.Min(4, item.StackSize) - 1;
+              var index = Mathf.Min(ItemDefinition.maxStackSize, item.StackSize) - 1;
               spriteRenderer.sprite = _owner.ItemDefinition.stackSprites[index];
             } else {
               togglableContainer.gameObject.SetActive(false);
