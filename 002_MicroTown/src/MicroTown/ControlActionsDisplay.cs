@@ -32,8 +32,8 @@ namespace MicroTown
 
 		public void Initialize()
 		{
-			const int ignoredCategoryId     = 3;
-			const int fixedInputsCategoryId = 2;
+			const int ignoredCategoryId     = RewiredConsts.ActionCategories.SystemGlobal;
+			const int fixedInputsCategoryId = RewiredConsts.ActionCategories.SystemMenu;
 			var controllerHelper = ControlsManager.Instance.RewiredPlayer.controllers;
 			Player.ControllerHelper.MapHelper maps = controllerHelper.maps;
 			// Only the map for category 0 and layout 0 is edited, and for joysticks only the first
@@ -65,8 +65,8 @@ namespace MicroTown
 
 		public void ManagedUpdate(float deltaTime)
 		{
-			const int ignoredCategoryId = 3;
-			const int escapeActionId    = 7;
+			const int ignoredCategoryId = RewiredConsts.ActionCategories.SystemGlobal;
+			const int escapeActionId    = RewiredConsts.Actions.UICancel;
 			if(!_activated) return;
 			// Skips the frame that started polling, so the submit press that opened it is not
 			// captured as the new binding.
@@ -89,7 +89,7 @@ namespace MicroTown
 				{
 					if (conflict.actionId != inputActionID)
 					{
-						// Pressing the key bound to action 7 cancels the rebind and keeps the old
+						// Pressing the key bound to UICancel cancels the rebind and keeps the old
 						// bindings.
 						if (conflict.action.id == escapeActionId)
 						{
