@@ -54,8 +54,8 @@ namespace QuickSaver
 		/// </summary>
 		public void AddOnLoaded(MethodInfo callback, object instance, int priority)
 		{
-			var f = callback.GetParameters().Length != 0;
-			_callbacks.Add((callback, f, instance, priority));
+			var hasVersionParameter = callback.GetParameters().Length != 0;
+			_callbacks.Add((callback, hasVersionParameter, instance, priority));
 		}
 	}
 }
