@@ -172,12 +172,9 @@ namespace MicroTown {
     [Save] public Task Task { get; private set; }
     [Save] public Road Road { get; private set; }
     
-    /// <summary>
-    /// The parameter is named building but takes a Road.
-    /// </summary>
-    public PrepareConstructionRoadCommand([NotNull] Task task, [NotNull] Road building) {
+    public PrepareConstructionRoadCommand([NotNull] Task task, [NotNull] Road road) {
       Task = task;
-      Road = building;
+      Road = road;
     }
 
     [LoadConstructor]

@@ -76,12 +76,12 @@ namespace MicroTown
 		[NotNull, ItemNotNull]
 		public List<T> GetObjects(int count)
 		{
-			var firstSelectionTiles = new List<T>(count);
+			var objects = new List<T>(count);
 			for (int i = 0; i < count; i++)
 			{
-				firstSelectionTiles.Add(this.GetObject());
+				objects.Add(this.GetObject());
 			}
-			return firstSelectionTiles;
+			return objects;
 		}
 
 		/// <summary>

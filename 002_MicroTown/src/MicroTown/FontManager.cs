@@ -71,10 +71,10 @@ namespace MicroTown
             _currentFont = ChooseFont();
             // Inactive children are skipped because GetComponentsInChildren is called without
             // includeInactive.
-            var fontText = UIManager.Instance.panelManager.panelContainer.GetComponentsInChildren<TMPFontAdjuster>();
-            foreach (var tmpTextMeshProUGUI in fontText)
+            var fontAdjusters = UIManager.Instance.panelManager.panelContainer.GetComponentsInChildren<TMPFontAdjuster>();
+            foreach (var fontAdjuster in fontAdjusters)
             {
-                tmpTextMeshProUGUI.RefreshFont();
+                fontAdjuster.RefreshFont();
             }
         }
 

@@ -205,9 +205,9 @@ namespace MicroTown
 
                     // Interpolates per cell between the two curves: a noise value of 0 maps to the
                     // lowerBound curve and 1 to the upperBound curve.
-                    var upperBound = options.lowerBound.Evaluate(1 - normalizedCenterDistance);
-                    var lowerBound = options.upperBound.Evaluate(1 - normalizedCenterDistance);
-                    value = upperBound + value * (lowerBound - upperBound);
+                    var lowerBound = options.lowerBound.Evaluate(1 - normalizedCenterDistance);
+                    var upperBound = options.upperBound.Evaluate(1 - normalizedCenterDistance);
+                    value = lowerBound + value * (upperBound - lowerBound);
                     square[x, y] = value;
                 }
             }
@@ -238,13 +238,13 @@ namespace MicroTown
                     var z = 0f;
                     for (int i = 0; i < options.passes; i++)
                     {
-                        var xxx = ((float) x / width);
-                        var yyy = ((float) y / length);
+                        var normalizedX = ((float) x / width);
+                        var normalizedY = ((float) y / length);
                         // PerlinNoise returns about 0..1, so the clamp seldom bites. Each pass
                         // doubles the frequency and scales the amplitude by persistence.
                         z += Mathf.Clamp(
-                                         Mathf.PerlinNoise((xxx + xOffset) * currentFrequency * options.scale,
-                                                           (yyy + yOffset) * currentFrequency * options.scale), -1,
+                                         Mathf.PerlinNoise((normalizedX + xOffset) * currentFrequency * options.scale,
+                                                           (normalizedY + yOffset) * currentFrequency * options.scale), -1,
                                          1) * currentAmplitude;
                         currentMaxValue += currentAmplitude;
                         currentAmplitude *= options.persistence;
