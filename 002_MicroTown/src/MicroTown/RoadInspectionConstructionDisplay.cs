@@ -135,11 +135,11 @@ namespace MicroTown
 
                     for (var i = 0; i < materials.Count; i++)
                     {
-                        // Each entry supplies the item, its total price, the amount, the total
-                        // amount and the missing amount, passed through unchanged to the display
-                        // at the same index.
-                        var (itemDefinition, totalPrice, amount, totalAmount, missingAmount) = materials[i];
-                        _materialDisplays[i].Display(itemDefinition, totalPrice, amount, totalAmount, missingAmount);
+                        // Each entry supplies the item, the total required, the amount ready, the
+                        // amount booked and the amount still needed, passed through unchanged to
+                        // the display at the same index.
+                        var (itemDefinition, total, ready, booked, needed) = materials[i];
+                        _materialDisplays[i].Display(itemDefinition, total, ready, booked, needed);
                     }
 
                     // Clear unused displays.

@@ -151,10 +151,10 @@ namespace MicroTown
 
                     for (var i = 0; i < materials.Count; i++)
                     {
-                        // Reclaimable entries carry only item, total price and amount, with no
-                        // missing amount as construction entries have.
-                        var (itemDefinition, totalPrice, amount) = materials[i];
-                        _materialDisplays[i].Display(itemDefinition, totalPrice, amount);
+                        // Reclaimable entries carry only item, total and reclaimable amount, with
+                        // no needed amount as construction entries have.
+                        var (itemDefinition, total, reclaimable) = materials[i];
+                        _materialDisplays[i].Display(itemDefinition, total, reclaimable);
                     }
 
                     // Clear unused displays.

@@ -27,8 +27,8 @@ namespace MicroTown
             // Duplicate designations would make Add throw, which the uniqueness validation rules
             // out.
             _definitionCache = new Dictionary<TileDefinition.Designation, TileDefinition>(definitions.Count);
-            foreach (var techDefinition in definitions)
-                _definitionCache.Add(techDefinition.designation, techDefinition);
+            foreach (var tileDefinition in definitions)
+                _definitionCache.Add(tileDefinition.designation, tileDefinition);
         }
         
         /// <summary>

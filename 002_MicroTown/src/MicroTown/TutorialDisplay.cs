@@ -71,11 +71,11 @@ namespace MicroTown
         /// <summary>
         /// Displays the specified tutorial.
         /// </summary>
-        /// <param name="goalManager">The tutorial manager that manages this goal.</param>
+        /// <param name="tutorialManager">The tutorial manager that manages this tutorial.</param>
         /// <param name="definition">The tutorial to display.</param>
-        public void Display(TutorialManager goalManager, TutorialDefinition definition)
+        public void Display(TutorialManager tutorialManager, TutorialDefinition definition)
         {
-            _tutorialManager = goalManager;
+            _tutorialManager = tutorialManager;
             Definition = definition;
             RefreshDisplay();
         }

@@ -281,11 +281,11 @@ namespace MicroTown
         {
         }
 
-        protected virtual void OnRoadAdded(Road building)
+        protected virtual void OnRoadAdded(Road road)
         {
         }
 
-        protected virtual void OnRoadBeingDestroyed(Road building)
+        protected virtual void OnRoadBeingDestroyed(Road road)
         {
         }
 
