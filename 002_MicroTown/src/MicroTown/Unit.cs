@@ -1123,7 +1123,7 @@ namespace MicroTown
 			var offset = command.Delivery == BuildingDefinition.ItemDeliveryMethod.AsOutput
 				? command.BuildingSlot.Building.GetOutputItemPositionOffset()
 				: command.BuildingSlot.Building.GetInputItemPositionOffset(command.Item.ItemDefinition);
-			var breeadingCoord = command.BuildingSlot.Building.Coord.HexShiftVisual(offset);
+			var deliveryCoord = command.BuildingSlot.Building.Coord.HexShiftVisual(offset);
 			if (command.Perform(deltaTime))
 			{
 				// The direct task completes on the building first. The unit then switches with
@@ -1134,10 +1134,10 @@ namespace MicroTown
 				switch (command.Delivery)
 				{
 					case BuildingDefinition.ItemDeliveryMethod.AsOutput:
-						StockCarriedItemToBuildingAsOutput(command.BuildingSlot.Building, breeadingCoord);
+						StockCarriedItemToBuildingAsOutput(command.BuildingSlot.Building, deliveryCoord);
 						break;
 					case BuildingDefinition.ItemDeliveryMethod.AsInput:
-						StockCarriedItemToBuildingAsInput(command.BuildingSlot.Building, breeadingCoord);
+						StockCarriedItemToBuildingAsInput(command.BuildingSlot.Building, deliveryCoord);
 						break;
 					default:
 						throw new ArgumentOutOfRangeException();
@@ -1150,8 +1150,8 @@ namespace MicroTown
 			var offset = command.Delivery == BuildingDefinition.ItemDeliveryMethod.AsOutput
 				? command.BuildingSlot.Building.GetOutputItemPositionOffset()
 				: command.BuildingSlot.Building.GetInputItemPositionOffset(command.Item.ItemDefinition);
-			var breeadingCoord = command.BuildingSlot.Building.Coord.HexShiftVisual(offset);
-			if (GoTo(deltaTime, breeadingCoord, command))
+			var deliveryCoord = command.BuildingSlot.Building.Coord.HexShiftVisual(offset);
+			if (GoTo(deltaTime, deliveryCoord, command))
 			{
 				SwitchCommand(
 					new DropAcquiredItemAtBuildingCommand(command.Task, command.BuildingSlot, command.Item,
@@ -1827,11 +1827,11 @@ namespace MicroTown
 			Face(command.Building.Coord);
 			if (command.Perform(deltaTime))
 			{
-				var breeadingCoord = command.Building.Coord.HexShiftVisual(
+				var deliveryCoord = command.Building.Coord.HexShiftVisual(
 					command.Building.GetConstructionItemPositionOffset(command.Item.ItemDefinition));
 				var idleCoord = GetCoordForIdling();
 				SwitchCommand(idleCoord != null ? new GoToCommand(idleCoord.Value) : new IdleCommand(this), TaskAction.Complete);
-				StockCarriedItemToBuildingAsInput(command.Building, breeadingCoord);
+				StockCarriedItemToBuildingAsInput(command.Building, deliveryCoord);
 			}
 		}
 
@@ -1841,11 +1841,11 @@ namespace MicroTown
 			Face(command.Road.Coord);
 			if (command.Perform(deltaTime))
 			{
-				var breeadingCoord =
+				var deliveryCoord =
 					command.Road.Coord.HexShiftVisual(command.Road.GetConstructionItemPositionOffset(command.Item.ItemDefinition));
 				var idleCoord = GetCoordForIdling();
 				SwitchCommand(idleCoord != null ? new GoToCommand(idleCoord.Value) : new IdleCommand(this), TaskAction.Complete);
-				StockCarriedItemToRoadAsInput(command.Road, breeadingCoord);
+				StockCarriedItemToRoadAsInput(command.Road, deliveryCoord);
 			}
 		}
 
@@ -1870,11 +1870,11 @@ namespace MicroTown
 			Face(command.Building.Coord);
 			if (command.Perform(deltaTime))
 			{
-				var breeadingCoord =
+				var deliveryCoord =
 					command.Building.Coord.HexShiftVisual(command.Building.GetProcessingPositionVisualOffset());
 				var idleCoord = GetCoordForIdling();
 				SwitchCommand(idleCoord != null ? new GoToCommand(idleCoord.Value) : new IdleCommand(this), TaskAction.Complete);
-				StockCarriedItemToBuildingAsStorage(command.Building, breeadingCoord);
+				StockCarriedItemToBuildingAsStorage(command.Building, deliveryCoord);
 			}
 		}
 
@@ -1883,10 +1883,10 @@ namespace MicroTown
 			Face(command.Building.Coord);
 			if (command.Perform(deltaTime))
 			{
-				var breeadingCoord = command.Building.Coord.HexShiftVisual(command.Building.GetInputItemPositionOffset(command.Item.ItemDefinition));
+				var deliveryCoord = command.Building.Coord.HexShiftVisual(command.Building.GetInputItemPositionOffset(command.Item.ItemDefinition));
 				var idleCoord = GetCoordForIdling();
 				SwitchCommand(idleCoord != null ? new GoToCommand(idleCoord.Value) : new IdleCommand(this), TaskAction.Complete);
-				StockCarriedItemToBuildingAsInput(command.Building, breeadingCoord);
+				StockCarriedItemToBuildingAsInput(command.Building, deliveryCoord);
 			}
 		}
 
@@ -2494,17 +2494,17 @@ namespace MicroTown
 			// This uses the closest walkable tile within 3 hex tiles. A scattered point near it is
 			// preferred, and the tile's own coord is the fallback. It returns null only when no
 			// such tile exists.
-			var randomTile = Owner.Tiles.GetClosestEntityInHexTileRange(Coord, 3, t =>
+			var closestWalkableTile = Owner.Tiles.GetClosestEntityInHexTileRange(Coord, 3, t =>
 				Owner.IsWalkableTile(t.TileCoord.x, t.TileCoord.y, false));
-			if (randomTile == null)
+			if (closestWalkableTile == null)
 			{
 				return null;
 			}
 
-			var nearbyCoordWithoutObstructions = GetNearbyCoordWithoutObstructions(randomTile.Coord);
+			var nearbyCoordWithoutObstructions = GetNearbyCoordWithoutObstructions(closestWalkableTile.Coord);
 			if (nearbyCoordWithoutObstructions == null)
 			{
-				return randomTile.Coord;
+				return closestWalkableTile.Coord;
 			}
 
 			return nearbyCoordWithoutObstructions;
@@ -2523,8 +2523,8 @@ namespace MicroTown
 			for (var tries = 0; tries < 10; tries++)
 			{
 				// find new angle from baseAngle - NO BULLY ALRIGHT
-				var offset = Random.Range(0, 6.2831855f);
-				var potentialCoord = targetCoord + Coord.FromAngle(offset, distance);
+				var angle = Random.Range(0, 6.2831855f);
+				var potentialCoord = targetCoord + Coord.FromAngle(angle, distance);
 
 				if (Owner.IsWalkableTile(potentialCoord.FullX, potentialCoord.FullY, true))
 				{
