@@ -99,10 +99,10 @@ namespace MicroTown
                 .Prepare(loadEnumerator, caption, description, tipPurpose);
         }
 
-        private void Prepare(IEnumerator<(bool finished, float progress)> loadCallback, string caption,
+        private void Prepare(IEnumerator<(bool finished, float progress)> loadEnumerator, string caption,
             string description, TipDefinition.Purpose tipPurpose)
         {
-            _loadEnumerator = loadCallback;
+            _loadEnumerator = loadEnumerator;
             captionText.text = caption;
             descriptionText.text = description;
             // Purpose None hides the tip entirely instead of asking the tip manager for one.

@@ -129,26 +129,26 @@ namespace MicroTown {
 		/// </summary>
 		[NotNull]
 		public override SystemSaver.SaveBlob GetSaveData(SaveReason reason) {
-			var bytes = new SystemSaver.SaveBlob(13);
-			bytes.SetEnum("GM", _graphicsOptions.screenMode);
-			bytes.SetInt("GW", _graphicsOptions.screenSize.width);
-			bytes.SetInt("GH", _graphicsOptions.screenSize.height);
-			bytes.SetEnum("GF", _graphicsOptions.frameRate);
-			bytes.SetEnum("GV", _graphicsOptions.vSync);
-			bytes.SetEnum("GS", _graphicsOptions.uiScaling);
-			bytes.SetEnum("GX", _graphicsOptions.uiScale);
-			bytes.SetBool("AM", _audioOptions.music);
-			bytes.SetInt("AMV", _audioOptions.musicVolume);
-			bytes.SetBool("AS", _audioOptions.effects);
-			bytes.SetInt("ASV", _audioOptions.effectVolume);
-			bytes.SetEnum("PS", _gameplayOptions.shakeMode);
-			bytes.SetEnum("PD", _gameplayOptions.dragMode);
-			bytes.SetEnum("PP", _gameplayOptions.panSpeed);
-			bytes.SetEnum("PG", _gameplayOptions.goalHudDisplay);
-			bytes.SetEnum("PC", _gameplayOptions.cursorStyle);
-			bytes.SetBool("PB", _gameplayOptions.runInBackground);
-			bytes.SetEnum("PA", _gameplayOptions.autosaveInterval);
-			return bytes;
+			var blob = new SystemSaver.SaveBlob(13);
+			blob.SetEnum("GM", _graphicsOptions.screenMode);
+			blob.SetInt("GW", _graphicsOptions.screenSize.width);
+			blob.SetInt("GH", _graphicsOptions.screenSize.height);
+			blob.SetEnum("GF", _graphicsOptions.frameRate);
+			blob.SetEnum("GV", _graphicsOptions.vSync);
+			blob.SetEnum("GS", _graphicsOptions.uiScaling);
+			blob.SetEnum("GX", _graphicsOptions.uiScale);
+			blob.SetBool("AM", _audioOptions.music);
+			blob.SetInt("AMV", _audioOptions.musicVolume);
+			blob.SetBool("AS", _audioOptions.effects);
+			blob.SetInt("ASV", _audioOptions.effectVolume);
+			blob.SetEnum("PS", _gameplayOptions.shakeMode);
+			blob.SetEnum("PD", _gameplayOptions.dragMode);
+			blob.SetEnum("PP", _gameplayOptions.panSpeed);
+			blob.SetEnum("PG", _gameplayOptions.goalHudDisplay);
+			blob.SetEnum("PC", _gameplayOptions.cursorStyle);
+			blob.SetBool("PB", _gameplayOptions.runInBackground);
+			blob.SetEnum("PA", _gameplayOptions.autosaveInterval);
+			return blob;
 		}
 
 		/// <summary>

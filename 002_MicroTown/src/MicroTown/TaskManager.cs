@@ -630,14 +630,14 @@ namespace MicroTown
 			if (queuedTask.task is ITaskWithOccupation task)
 				occupation = task.RequiredOccupation;
 
-			IEnumerable<Unit> sortedWorkers = _availableWorkers[occupation]
+			IEnumerable<Unit> eligibleWorkers = _availableWorkers[occupation]
 			                                       .Where(worker => taskCheck(worker, queuedTask.task) &&
 			                                                        (!mustAlreadyBeWorking ||
 			                                                         worker.IsWaitingDedicatedToWorking()));
-			if (!sortedWorkers.Any())
+			if (!eligibleWorkers.Any())
 				return null;
 
-			return GetClosestAvailableWorker(coord, sortedWorkers);
+			return GetClosestAvailableWorker(coord, eligibleWorkers);
 		}
 
 		[Pure, NotNull]

@@ -52,16 +52,16 @@ namespace MicroTown
                     {
                         continue;
                     }
-                    var tile = terrain[x, y];
+                    var elevation = terrain[x, y];
                     var temp = temperature[x, y];
                     TileDefinition def;
                     // An elevation above zero means land. Zero or below means water, split further
                     // at deepWaterElevationLimit.
-                    if (tile > 0f)
+                    if (elevation > 0f)
                     {
                         // The lowest land band is shore. Warm shore becomes clay and the rest
                         // becomes sand.
-                        if (tile < genOptions.features.sandElevationLimit)
+                        if (elevation < genOptions.features.sandElevationLimit)
                         {
                             if (temp > genOptions.features.clayTemperatureLimit)
                             {
@@ -72,7 +72,7 @@ namespace MicroTown
                                 def = tileDefs.GetDefinition(TileDefinition.Designation.Sand);
                             }
                         }
-                        else if (tile < genOptions.features.emptyGrasslandsElevationLimit)
+                        else if (elevation < genOptions.features.emptyGrasslandsElevationLimit)
                         {
                             if (temp < genOptions.features.rocksTemperatureLimit)
                             {
@@ -104,7 +104,7 @@ namespace MicroTown
                     {
                         // A value exactly at deepWaterElevationLimit is ordinary water; only
                         // values below it are deep.
-                        def = tile < genOptions.features.deepWaterElevationLimit ? tileDefs.GetDefinition(TileDefinition.Designation.DeepWater) : tileDefs.GetDefinition(TileDefinition.Designation.Water);
+                        def = elevation < genOptions.features.deepWaterElevationLimit ? tileDefs.GetDefinition(TileDefinition.Designation.DeepWater) : tileDefs.GetDefinition(TileDefinition.Designation.Water);
                     }
 
                     tiles[x, y] = def;
@@ -515,13 +515,13 @@ namespace MicroTown
             // This is the only Tool warehouse. Ten tools are stored in it through the same
             // two-sided stocking as in Generate, even though they are created at a nearby coord
             // rather than at the warehouse.
-            var tmp = world.Buildings.AddBuilding(buildingDefinitions.GetDefinition(BuildingDefinition.Designation.Warehouse), new Coord(tileX + 41, tileY + 37), BaseBuilding.State.Ready);
-            tmp.ChangeStorageItem(itemDefinitions.GetDefinition(ItemDefinition.Designation.Tool));
+            var toolWarehouse = world.Buildings.AddBuilding(buildingDefinitions.GetDefinition(BuildingDefinition.Designation.Warehouse), new Coord(tileX + 41, tileY + 37), BaseBuilding.State.Ready);
+            toolWarehouse.ChangeStorageItem(itemDefinitions.GetDefinition(ItemDefinition.Designation.Tool));
             for (int i = 0; i < 10; i++)
             {
                 var entity = world.Items.AddItem(itemDefinitions.GetDefinition(ItemDefinition.Designation.Tool), new Coord(tileX + 39, tileY + 39));
-                entity.StockedToBuildingAsStorage(tmp, tmp.Coord);
-                tmp.StockStorageItem(entity);
+                entity.StockedToBuildingAsStorage(toolWarehouse, toolWarehouse.Coord);
+                toolWarehouse.StockStorageItem(entity);
             }
             for (int i = 0; i < 16; i++)
             {

@@ -146,7 +146,7 @@ namespace MicroTown
         /// A tile with no building is always enterable; entrance layouts restrict which
         /// neighbouring direction may be used.
         /// </summary>
-        private bool IsTileAccessibleFrom(Building building, WorldPathingChecker.TileAccessDirection coordBelow)
+        private bool IsTileAccessibleFrom(Building building, WorldPathingChecker.TileAccessDirection accessDirection)
         {
             if (building == null)
             {
@@ -154,23 +154,23 @@ namespace MicroTown
             }
 
             if (building.BuildingDefinition.accessLayout == BuildingDefinition.AccessLayout.FrontEntrance
-                && coordBelow != WorldPathingChecker.TileAccessDirection.Below
-                && coordBelow != WorldPathingChecker.TileAccessDirection.BelowLeft
-                && coordBelow != WorldPathingChecker.TileAccessDirection.BelowRight)
+                && accessDirection != WorldPathingChecker.TileAccessDirection.Below
+                && accessDirection != WorldPathingChecker.TileAccessDirection.BelowLeft
+                && accessDirection != WorldPathingChecker.TileAccessDirection.BelowRight)
             {
                 return false;
             }
 
             if (building.BuildingDefinition.accessLayout == BuildingDefinition.AccessLayout.FrontLeftEntrance
-                && coordBelow != WorldPathingChecker.TileAccessDirection.Below
-                && coordBelow != WorldPathingChecker.TileAccessDirection.BelowLeft)
+                && accessDirection != WorldPathingChecker.TileAccessDirection.Below
+                && accessDirection != WorldPathingChecker.TileAccessDirection.BelowLeft)
             {
                 return false;
             }
 
             if (building.BuildingDefinition.accessLayout == BuildingDefinition.AccessLayout.FrontRightEntrance
-                && coordBelow != WorldPathingChecker.TileAccessDirection.Below
-                && coordBelow != WorldPathingChecker.TileAccessDirection.BelowRight)
+                && accessDirection != WorldPathingChecker.TileAccessDirection.Below
+                && accessDirection != WorldPathingChecker.TileAccessDirection.BelowRight)
             {
                 return false;
             }

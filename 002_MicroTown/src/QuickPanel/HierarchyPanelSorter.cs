@@ -63,12 +63,12 @@ namespace QuickPanel
                 _states = ((PanelState[]) Enum.GetValues(typeof(PanelState))).OrderBy<PanelState, PanelState>(x => x).ToArray();
             }
             
-            // innerIndex is the first sibling slot of the current layer; outerIndex counts panels
+            // layerStart is the first sibling slot of the current layer; indexInLayer counts panels
             // already placed within that layer.
-            int innerIndex = 0;
+            int layerStart = 0;
             for (int a = 0; a < _visualLayers.Length; a++)
             {
-                int outerIndex = 0;
+                int indexInLayer = 0;
                 for (int b = 0; b < _states.Length; b++)
                 {
                     for (int i = 0; i < panels.Count; i++)
@@ -77,12 +77,12 @@ namespace QuickPanel
                         {
                             // Two panels in Normal followed by one in Close take indices 0, 1 and
                             // then 2.
-                            panels[i].Item2.transform.SetSiblingIndex(innerIndex + outerIndex);
-                            outerIndex++;
+                            panels[i].Item2.transform.SetSiblingIndex(layerStart + indexInLayer);
+                            indexInLayer++;
                         }
                     }
                 }
-                innerIndex += outerIndex;
+                layerStart += indexInLayer;
             }
         }
     }
