@@ -40,8 +40,8 @@ namespace QuickSaver
             if (type.IsArray)
             {
                 // Element records are never external, even when the owning member is.
-                LayoutRecord elementType = Create(type.GetElementType(), typeRecords, null, memberInfoForException);
-                return new ArrayLayoutRecord(type, elementType);
+                LayoutRecord elementRecord = Create(type.GetElementType(), typeRecords, null, memberInfoForException);
+                return new ArrayLayoutRecord(type, elementRecord);
             }
             // Only the exact generic definitions List<> and Dictionary<,> match. Subclasses and
             // other collection types fall through to a single value.

@@ -69,9 +69,9 @@ namespace QuickSaver
 
 			do
 			{
-				var tr = t.GetField(eventFieldName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-				if (tr != null)
-					return tr;
+				var field = t.GetField(eventFieldName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				if (field != null)
+					return field;
 				
 				t = t.BaseType;
 
