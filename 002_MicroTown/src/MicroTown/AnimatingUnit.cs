@@ -48,7 +48,7 @@ namespace MicroTown
 		/// <summary>
 		/// Is called upon loading.
 		/// </summary>
-		[OnLoaded(1)]
+		[OnLoaded(LoadOrder.unit)]
 		private void OnLoaded()
 		{
 		}

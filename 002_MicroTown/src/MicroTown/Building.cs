@@ -42,7 +42,7 @@ namespace MicroTown
 		/// <summary>
 		/// Is called upon loading.
 		/// </summary>
-		[OnLoaded(1)]
+		[OnLoaded(LoadOrder.building)]
 		private void OnLoaded()
 		{
 			// A loaded building that the world's building list no longer holds gets no world

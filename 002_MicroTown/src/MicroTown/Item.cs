@@ -55,7 +55,7 @@ namespace MicroTown
         /// Items no longer in the collection are skipped, and stock at a building that no longer
         /// exists falls back to the ground so no item points at a missing building.
         /// </summary>
-        [OnLoaded(1)]
+        [OnLoaded(LoadOrder.item)]
         private void OnLoaded()
         {
             if (!Owner.Items.Entities.Contains(this))

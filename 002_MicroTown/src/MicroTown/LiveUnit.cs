@@ -26,7 +26,7 @@ namespace MicroTown
         {
         }
 
-        [OnLoaded(1)]
+        [OnLoaded(LoadOrder.unit)]
         private void Initialize()
         {
             // Vitals are synced to the current base health after load, so a changed definition

@@ -72,7 +72,7 @@ namespace MicroTown
         /// <summary>
         /// Props no longer in the collection are skipped so they do not get a world object.
         /// </summary>
-        [OnLoaded(1)]
+        [OnLoaded(LoadOrder.prop)]
         private void OnLoaded()
         {
             // option making unsaveds non-cached gets twice when prop changes its geometry  

@@ -70,7 +70,7 @@ namespace MicroTown
 		/// Runs at load stage 2, so saved props and buildings are expected to be restored before
 		/// this check.
 		/// </summary>
-		[OnLoaded(2)]
+		[OnLoaded(LoadOrder.taskManager)]
 		private void OnLoaded()
 		{
 			foreach (AcceptedTask task in _acceptedTasks)

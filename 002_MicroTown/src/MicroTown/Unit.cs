@@ -94,7 +94,7 @@ namespace MicroTown
 		{
 		}
 
-		[OnLoaded(1)]
+		[OnLoaded(LoadOrder.unit)]
 		private void OnLoaded()
 		{
 			// A loaded unit that is not in the world's unit list gets no world object and no

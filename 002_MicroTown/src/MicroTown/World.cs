@@ -52,7 +52,7 @@ namespace MicroTown
         {
         }
 
-        [OnLoaded(3)]
+        [OnLoaded(LoadOrder.world)]
         private void OnLoaded(int version)
         {
             // Runs after lower-ordered OnLoaded hooks; the save version is published first so that

@@ -24,7 +24,7 @@ namespace MicroTown
         /// <summary>
         /// Order -1 makes this run before the later OnLoaded(3) hook in World.
         /// </summary>
-        [OnLoaded(-1)]
+        [OnLoaded(LoadOrder.first)]
         private void OnLoaded()
         {
         }
