@@ -25,10 +25,10 @@ namespace MicroTown
 
 		public InputAction InputAction { get; private set; }
 		/// <summary>
-		/// Category 3 is the same ignored category that ControlActionsDisplay skips and refuses to
+		/// SystemGlobal is the same ignored category that ControlActionsDisplay skips and refuses to
 		/// take bindings from.
 		/// </summary>
-		public bool CanEdit => this.InputAction.categoryId != 3;
+		public bool CanEdit => this.InputAction.categoryId != RewiredConsts.ActionCategories.SystemGlobal;
 
 		private ControlActionsDisplay _owner;
 		private KeyboardMap           _keyboardMap;

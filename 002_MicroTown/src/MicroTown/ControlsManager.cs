@@ -156,15 +156,15 @@ namespace MicroTown
         }
 
         /// <summary>
-        /// Action 15 changes game speed. A first press from Regular starts SpedUpInitial. A short
+        /// SpeedUp changes game speed. A first press from Regular starts SpedUpInitial. A short
         /// press while it is still held moves to SpedUpHeld. Releasing keeps SpedUp after a tap, or
         /// goes back to Regular after a hold. Pressing again while SpedUp returns to Regular.
         /// </summary>
         private void PerformPlayingInput()
         {
-            bool holdingSpeedDown = RewiredPlayer.GetButtonDown(15);
-            bool shortPressSpeedDown = RewiredPlayer.GetButtonShortPressDown(15);
-            bool upSpeedDown = RewiredPlayer.GetButtonUp(15);
+            bool holdingSpeedDown = RewiredPlayer.GetButtonDown(RewiredConsts.Actions.SpeedUp);
+            bool shortPressSpeedDown = RewiredPlayer.GetButtonShortPressDown(RewiredConsts.Actions.SpeedUp);
+            bool upSpeedDown = RewiredPlayer.GetButtonUp(RewiredConsts.Actions.SpeedUp);
 
             if(holdingSpeedDown)
             {
@@ -225,10 +225,10 @@ namespace MicroTown
             bool left = leftRight <= -0.5f && leftRightPrev > -0.5f;
             bool right = leftRight >= 0.5f && leftRightPrev < 0.5f;
 
-            bool confirm = RewiredPlayer.GetButtonDown(6);
-            bool cancel = RewiredPlayer.GetButtonDown(7);
+            bool confirm = RewiredPlayer.GetButtonDown(RewiredConsts.Actions.UISubmit);
+            bool cancel = RewiredPlayer.GetButtonDown(RewiredConsts.Actions.UICancel);
 
-            bool specialKeyOne = RewiredPlayer.GetButtonDown(12);
+            bool specialKeyOne = RewiredPlayer.GetButtonDown(RewiredConsts.Actions.UIClear);
             // Only the first special key is bound. The rest are always false but are still passed
             // to the panels.
             bool specialKeyTwo = false;
@@ -360,7 +360,7 @@ namespace MicroTown
             // Version 2 adds tab as speed
             if(blob.Version < 2)
             {
-                AddKeyAssignment(15, KeyCode.Tab);
+                AddKeyAssignment(RewiredConsts.Actions.SpeedUp, KeyCode.Tab);
             }
         }
 

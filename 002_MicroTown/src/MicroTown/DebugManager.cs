@@ -122,8 +122,8 @@ namespace MicroTown
             GUILayout.Label("~ - toggle this list", _labelStyle);
             // Lines below read world data, so they are drawn only while a world is playing.
             if (!Game.Instance.Playing) return;
-            // Shows the loaded world's save version next to the fixed number 46.
-            GUILayout.Label("World v." + WorldManager.Instance.CurrentSaveVersion + " / " + 46, _labelStyle);
+            // Shows the loaded world's save version next to the current save version.
+            GUILayout.Label("World v." + WorldManager.Instance.CurrentSaveVersion + " / " + WorldManager.saveVersion, _labelStyle);
             // The list labels F1-F4 as three speeds, but F4 sets 50 below.
             GUILayout.Label("F1-F4 - speed 1x; 3x; 10x;", _labelStyle);
             GUILayout.Label("F5 - restart", _labelStyle);

@@ -108,7 +108,7 @@ namespace MicroTown
 
 		[LoadConstructor] protected EmployerBuilding() { }
 
-		[OnLoaded(1)]
+		[OnLoaded(LoadOrder.building)]
 		void OnLoaded()
 		{
 		}
@@ -312,7 +312,7 @@ namespace MicroTown
 					{
 						// Older ready saves may have fewer than 4 delivery slots per input. They
 						// are padded so delivery scans see the full layout.
-						while (_deliveryTasks[i].Count < 4)
+						while (_deliveryTasks[i].Count < ItemDefinition.maxStackSize)
 						{
 							_deliveryTasks[i].Add(new NoTaskSetup());
 						}
@@ -1448,10 +1448,10 @@ namespace MicroTown
 							{
 								// In ready state, each input stack has a fixed capacity of 4 with
 								// one delivery slot per item place.
-								_inputItems.Add(new List<Item>(4));
+								_inputItems.Add(new List<Item>(ItemDefinition.maxStackSize));
 
 								_deliveryTasks.Add(new List<EmployerTaskSetup>());
-								for (var j = 0; j < 4; j++)
+								for (var j = 0; j < ItemDefinition.maxStackSize; j++)
 								{
 									_deliveryTasks[i].Add(new NoTaskSetup());
 								}
@@ -1460,7 +1460,7 @@ namespace MicroTown
 							}
 							break;
 						case BuildingDefinition.InputItemUsage.ForStorage:
-							_inputItems.Add(new List<Item>(4));
+							_inputItems.Add(new List<Item>(ItemDefinition.maxStackSize));
 
 							_deliveryTasks.Add(new List<EmployerTaskSetup>());
 							// We'll never want parallel storage tasks
@@ -1481,7 +1481,7 @@ namespace MicroTown
 						case BuildingDefinition.OutputItemUsage.NormalOutput:
 							for (var i = 0; i < BuildingDefinition.outputItems.Count; i++)
 							{
-								_outputItemStacks.Add(new List<Item>(4));
+								_outputItemStacks.Add(new List<Item>(ItemDefinition.maxStackSize));
 								_bookedOutputStackSlots.Add(0);
 							}
 							break;

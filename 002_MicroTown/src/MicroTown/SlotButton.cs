@@ -59,7 +59,7 @@ namespace MicroTown
                     buttonSpriteSwapper.Switch(ButtonSpriteSwapper.Setup.Normal);
                     ownButton.interactable = true;
                     if (slot.Designation == SlotManager.SlotDesignation.Autosave)
-                        caption.text = $"Autosave #{SlotIndex + 1 - 8}";
+                        caption.text = $"Autosave #{SlotIndex + 1 - SlotManager.manualSlotCount}";
                     else caption.text = $"Save #{SlotIndex + 1}";
 
                     timestamp.text = FormatExtraSlotInfo(slot);

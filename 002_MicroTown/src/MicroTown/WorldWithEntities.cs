@@ -221,7 +221,7 @@ namespace MicroTown
             {
                 case PropPlacementLogic.Regular:
                     // A tile holds at most 3 props under regular placement.
-                    if (atCoord.Count() >= 3)
+                    if (atCoord.Count() >= TileDefinition.propsPerTile)
                     {
                         return false;
                     }
@@ -237,7 +237,7 @@ namespace MicroTown
 
                     // A tile that already holds three copies of this prop refuses a fourth; a
                     // mixed set of three still allows the placement.
-                    if (atCoord.Count() == 3 && atCoord.All(p => p.PropDefinition == propDefinition))
+                    if (atCoord.Count() == TileDefinition.propsPerTile && atCoord.All(p => p.PropDefinition == propDefinition))
                     {
                         return false;
                     }
