@@ -63,8 +63,7 @@ namespace MicroTown {
     }
 
     public bool ManagedUpdate(float deltaTime) {
-      bool worldObjectUpdateNeeded = false;
-      return worldObjectUpdateNeeded;
+      return false;
     }
 
     /// <summary>

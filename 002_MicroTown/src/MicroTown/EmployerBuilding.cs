@@ -1206,9 +1206,7 @@ namespace MicroTown
 
 		private float GetWorkDuration(BuildingDefinition.StepEntry stepEntry)
 		{
-			var workDuration = stepEntry.workDuration;
-
-			return workDuration;
+			return stepEntry.workDuration;
 		}
 
 		/// <summary>

@@ -42,7 +42,7 @@ namespace MicroTown
         {
             // The setup is not saved, so after loading it is taken from the owner, which must
             // implement IAnimatorSetupProvider; a null owner fails here.
-            _setup = ((IAnimatorSetupProvider)(object)_owner).AnimationSetup;
+            _setup = ((IAnimatorSetupProvider)_owner).AnimationSetup;
             UpdateCachedValues();
         }
 

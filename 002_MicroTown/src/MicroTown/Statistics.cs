@@ -27,9 +27,7 @@ namespace MicroTown {
 
 		public override SystemSaver.SaveBlob GetSaveData(SaveReason reason) {
 			// An empty blob keeps the "ST" entry present so later versions can add fields.
-			var saver = new SystemSaver.SaveBlob(1);
-
-			return saver;
+			return new SystemSaver.SaveBlob(1);
 		}
 
 		public override void DistributeLoadedData(SystemSaver.SaveBlob blob, LoadReason reason) {}

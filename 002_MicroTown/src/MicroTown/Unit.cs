@@ -3012,7 +3012,7 @@ namespace MicroTown
 				// The slot is occupied on the building before it is reserved. Unreserving does the
 				// reverse, so each pair nests.
 				commandWithBuildingSlot.BuildingSlot.Building.OccupyingSlot(this, commandWithBuildingSlot.BuildingSlot);
-				Owner.BuildingSlotReservationManager.Reserve(((ICommandWithBuildingSlot) _command).BuildingSlot, this);
+				Owner.BuildingSlotReservationManager.Reserve(commandWithBuildingSlot.BuildingSlot, this);
 			}
 
 			if (_command is ICommandWithAuxiliaryBuilding commandWithAuxiliaryBuilding)
@@ -3050,7 +3050,7 @@ namespace MicroTown
 
 			if (_command is ICommandWithBuildingSlot commandWithBuildingSlot)
 			{
-				Owner.BuildingSlotReservationManager.Unreserve(((ICommandWithBuildingSlot) _command).BuildingSlot, this);
+				Owner.BuildingSlotReservationManager.Unreserve(commandWithBuildingSlot.BuildingSlot, this);
 				commandWithBuildingSlot.BuildingSlot.Building.FreeingSlot(this, commandWithBuildingSlot.BuildingSlot);
 			}
 
