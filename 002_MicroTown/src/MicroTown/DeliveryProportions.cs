@@ -155,7 +155,8 @@ namespace MicroTown
 				return targets.GetRandom().Item1;
 			}
 
-			var totalProportion = Math.Max(1, entry.portions.Where(p => targets.Any(buil => buil.Item1 == p.building)).Sum(p => p.proportion));
+			var targetPortions = entry.portions.Where(por => targets.Any(buil => buil.Item1 == por.building)).ToList();
+			var totalProportion = Math.Max(1, targetPortions.Sum(p => p.proportion));
 			foreach (var otherPortion in entry.portions)
 			{
 				// increase by proportion capacity
@@ -171,10 +172,7 @@ namespace MicroTown
 
 			// Only portions whose building is among the targets can win; the highest demand is
 			// chosen.
-			var porti = entry.portions
-					.Where(por => targets.Any(buil => buil.Item1 == por.building)).ToList()
-					.ExtractMax(por => por.demand)
-				;
+			var porti = targetPortions.ExtractMax(por => por.demand);
 
 			// Picking a portion spends one unit of demand, so other portions catch up on later
 			// calls.

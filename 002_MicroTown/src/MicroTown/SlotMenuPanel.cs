@@ -33,7 +33,7 @@ namespace MicroTown {
     public override void Initialized() {
       // This creates 3 + 8 = 11 buttons when autosave slots are shown, otherwise 8. The button
       // index is passed on as the slot index.
-      _slotButtons = slotButtonTemplate.InstantiateMany(ShowAutosaveSlots ? SlotManager.autosaveSlotCount + SlotManager.manualSlotCount : SlotManager.manualSlotCount);
+      _slotButtons = slotButtonTemplate.InstantiateMany(ShowAutosaveSlots ? SlotManager.slotCount : SlotManager.manualSlotCount);
       for (var i = 0; i < _slotButtons.Count; i++) {
         // When autosaves are hidden, a button whose index maps to a non-Normal designation is
         // never initialized.
