@@ -203,9 +203,8 @@ namespace MicroTown
 
         private void PerformPausedInput()
         {
-            // The return value is dropped here. InputProcessedByPanel is set only from
-            // AlwaysUpdate.
-            PerformMenuInput();
+            // Menu input is sent once a frame from AlwaysUpdate, which also runs while paused;
+            // sending it here again would make one press act twice.
         }
 
         private bool PerformMenuInput()

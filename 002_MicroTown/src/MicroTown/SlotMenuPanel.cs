@@ -35,7 +35,7 @@ namespace MicroTown {
       // index is passed on as the slot index.
       _slotButtons = slotButtonTemplate.InstantiateMany(ShowAutosaveSlots ? SlotManager.slotCount : SlotManager.manualSlotCount);
       for (var i = 0; i < _slotButtons.Count; i++) {
-        // When autosaves are hidden, a button whose index maps to a non-Normal designation is
+        // When autosaves are hidden, a button whose index maps to a non-Manual designation is
         // never initialized.
         if (!ShowAutosaveSlots && SlotManager.Instance.SlotIndexToSlotDesignation(i) != SlotManager.SlotDesignation.Manual) {
           continue;
